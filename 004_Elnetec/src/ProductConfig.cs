@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Elnetec;
 
 /// <summary>
 /// Holds the product list and keeps the first enabled instance as Instance; later copies destroy

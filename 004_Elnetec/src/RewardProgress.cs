@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using Elnetec;
 
 /// <summary>
 /// Saves per-type reward progress in PlayerPrefs, under keys prefixed with the type name.

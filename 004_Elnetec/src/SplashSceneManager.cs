@@ -1,4 +1,5 @@
 using UnityEngine;
+using Elnetec;
 using System.Collections;
 using DarkTonic.MasterAudio;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Elnetec;
 
 public class TrackSingleEvent : MonoBehaviour
 {

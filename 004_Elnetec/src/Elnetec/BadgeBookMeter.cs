@@ -65,7 +65,7 @@ namespace Elnetec {
 				Progress = prog;
 				AdjustMeter(false);
 			};
-			return set.AnimationCoroutine(curveAndDuration, completion);
+			return Utils.AnimationCoroutine(set, curveAndDuration, completion);
 		}
 
 		public IEnumerator AnimateMeterToFull(Action completion = null) {

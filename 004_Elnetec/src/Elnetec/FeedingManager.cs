@@ -149,7 +149,7 @@ namespace Elnetec
         {
             TrashBin bin = null;
             yield return StartCoroutine(TrashBinConfig.Instance.TrashBinPrefabForTypeAsync(type,
-                prefab =>
+                completed: prefab =>
                 {
                     var trashBinWithShadow = Instantiate(prefab, container.transform);
                     trashBinWithShadow.name = prefab.name;
@@ -224,7 +224,7 @@ namespace Elnetec
                 }
             }
 
-            CameraManager.MoveTo(CameraPosition.Screen.Garbage, instant: true);
+            CameraManager.MoveTo(CameraPosition.Screen.Garbage, animated: false);
             CraneControlBanja.SetActive(false);
             UsedProductContainer.DestroyChildren();
 
@@ -521,7 +521,7 @@ namespace Elnetec
                         {
                             OnStartedScrollingToGarbage?.Invoke();
                             // Basket moves into place
-                            CameraManager.MoveTo(CameraPosition.Screen.Garbage, onArrival: () =>
+                            CameraManager.MoveTo(CameraPosition.Screen.Garbage, completion: () =>
                             {
                                 BadgeBook.FullyOffscreen = false;
                                 OnFinishedScrollingToGarbage?.Invoke();
@@ -532,7 +532,7 @@ namespace Elnetec
                                 DoMemoryCleanup();
 
                                 AnalyticsTracker.TrackScreen("Feeding");
-                            }, instant: false);
+                            }, animated: true);
 
                             StartCoroutine(Basket.transform.AnimatePosition(basketOnscreenPosition, BasketAfterPicnicMove));
                             StartCoroutine(currentProduct.transform.AnimatePosition(basketOnscreenPosition, BasketAfterPicnicMove, () =>
@@ -812,8 +812,8 @@ namespace Elnetec
                 this.BadgeBook.Close();
             }
             this.BadgeBook.FullyOffscreen = true;
-            CameraManager.MoveTo(CameraPosition.Screen.Roof, instant: true, scrollInBackup: true);
-            StartCoroutine(CraneTop.transform.AnimateRotation(targetRotation, new CurveAndDuration(CraneMoveRotationCurve, CraneMoveDuration), instant: true));
+            CameraManager.MoveTo(CameraPosition.Screen.Roof, animated: false);
+            StartCoroutine(CraneTop.transform.AnimateRotation(targetRotation, new CurveAndDuration(CraneMoveRotationCurve, CraneMoveDuration)));
             var targetPosition = CraneTopTarget.transform.position;
             // Keeps the crane top's own height and only moves it sideways to the target.
             targetPosition.y = CraneTop.transform.position.y;
@@ -845,7 +845,7 @@ namespace Elnetec
                     // Note that this will contain animations that are used in the roof mode
                     pickedTrashBin.OnPointerDown(null);
                 }
-            }, instant: true));
+            }));
         }
 
         private void EmptyTrashBin(TrashBin pickedTrashBin)
@@ -862,7 +862,7 @@ namespace Elnetec
                 FactoryChute.StartFlying(() =>
                 {
                     var machineName = MachineManager.Instance.GetMachineNameForType(lastPickedTrashBinType);
-                    MachineFactoryController.Show(animated: false, machineName: machineName);
+                    MachineFactoryController.Show(skipAnimation: true, newMachineName: machineName);
 
                     DestroyCurrentCombination();
 
@@ -878,13 +878,13 @@ namespace Elnetec
                 });
                 // The camera move starts at the same time as the chute flight; the bin is only
                 // destroyed and dragging given back once the camera arrives.
-                CameraManager.MoveTo(CameraPosition.Screen.Machine, onArrival: () =>
+                CameraManager.MoveTo(CameraPosition.Screen.Machine, completion: () =>
                 {
                     Destroy(pickedTrashBin.gameObject);
                     Crane.AllowDragging = true;
                     liftingIsInProgress = false;
                     CraneTop.bodyType = RigidbodyType2D.Dynamic;
-                }, instant: false);
+                }, animated: true);
             });
         }
 

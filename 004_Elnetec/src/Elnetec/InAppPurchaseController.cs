@@ -118,7 +118,7 @@ namespace Elnetec
 		private void Setup()
 		{
 			ConfigurationBuilder configurationBuilder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance(), new IPurchasingModule[0]);
-			configurationBuilder.AddProduct(ProductId, ProductType.NonConsumable);
+			configurationBuilder.AddProduct(ProductId, UnityEngine.Purchasing.ProductType.NonConsumable);
 			UnityPurchasing.Initialize(this, configurationBuilder);
 		}
 

@@ -19,17 +19,7 @@ namespace Elnetec {
         GlassColored,
         Metal,
         Paper,
-        Plastic
-    }
-
-    public enum TrashBinAnimation {
-        Chew, 
-        Collect, 
-        Happy, 
-        OpenMouth, 
-        Personal, 
-        Shake, 
-        Spit, 
-        CloseMouth
+        Plastic,
+        Coins
     }
 }
