@@ -79,12 +79,31 @@ namespace Elnetec.Example
             screen.MaxWaitTimeForTokenHandIns = 10f;
         }
 
+        /// <summary>
+        /// The main scene: each part is built in its own file, later parts wiring themselves to the earlier ones.
+        /// </summary>
         public static void Main()
         {
-            var camera = MainCamera(new Vector3(0f, 0f, -10f));
+            var scene = new MainScene();
+            scene.Camera = MainCamera(new Vector3(0f, 0f, -10f));
             Object<LoadScenesAtStart>("LoadScenesAtStart").ScenesToLoad = new[] { "Sound" };
-            Intro(camera);
+            Intro(scene.Camera);
+            BuildGarbageScreen(scene);
+            BuildRoofAndMachine(scene);
+            BuildLimitedVersion(scene);
+            BuildParentsPage(scene);
+            BuildBanners(scene);
+            BuildAnalytics(scene);
+            BuildTweaksPanel(scene);
         }
+
+        static partial void BuildGarbageScreen(MainScene scene);
+        static partial void BuildRoofAndMachine(MainScene scene);
+        static partial void BuildLimitedVersion(MainScene scene);
+        static partial void BuildParentsPage(MainScene scene);
+        static partial void BuildBanners(MainScene scene);
+        static partial void BuildAnalytics(MainScene scene);
+        static partial void BuildTweaksPanel(MainScene scene);
 
         private static void Intro(Camera camera)
         {
@@ -123,6 +142,17 @@ namespace Elnetec.Example
 
         public static void Sound()
         {
+            BuildSound();
         }
+
+        static partial void BuildSound();
+    }
+
+    /// <summary>
+    /// What the main scene's parts hand on to each other while it is built.
+    /// </summary>
+    public partial class MainScene
+    {
+        public Camera Camera;
     }
 }
