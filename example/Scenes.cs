@@ -17,7 +17,10 @@ namespace Elnetec.Example
             EngineHost.RegisterScene("LoadingScreen", LoadingScreen);
             EngineHost.RegisterScene("Main", Main);
             EngineHost.RegisterScene("Sound", Sound);
+            RegisterMachineScenes();
         }
+
+        static partial void RegisterMachineScenes();
 
         public static GameObject Object(string name, Transform parent = null)
         {
