@@ -90,7 +90,7 @@ namespace Elnetec.Example
             var scene = new MainScene();
             scene.Camera = MainCamera(new Vector3(0f, 0f, -10f));
             Object<LoadScenesAtStart>("LoadScenesAtStart").ScenesToLoad = new[] { "Sound" };
-            Intro(scene.Camera);
+            Intro(scene);
             BuildGarbageScreen(scene);
             BuildRoofAndMachine(scene);
             BuildLimitedVersion(scene);
@@ -108,7 +108,7 @@ namespace Elnetec.Example
         static partial void BuildAnalytics(MainScene scene);
         static partial void BuildTweaksPanel(MainScene scene);
 
-        private static void Intro(Camera camera)
+        private static void Intro(MainScene scene)
         {
             var canvas = new GameObject("IntroCanvas", typeof(RectTransform));
             canvas.AddComponent<Canvas>();
@@ -120,9 +120,10 @@ namespace Elnetec.Example
 
             var container = Object<AnchorToViewportPoint>("IntroBanjaContainer");
             container.ViewportPoint = new Vector2(0.5f, 0f);
-            container.MainCamera = camera;
+            container.MainCamera = scene.Camera;
 
             var intro = Object<IntroManager>("IntroManager");
+            scene.Intro = intro;
             intro.Banner = (RectTransform)banner.transform;
             intro.BannerArrivingOffset = new Vector2(0f, 600f);
             intro.BannerLeavingOffset = new Vector2(0f, 600f);

@@ -13,8 +13,14 @@ namespace Elnetec.Tests
     /// </summary>
     public abstract class Host
     {
+        /// <summary>
+        /// Where the content host points when a test starts no server of its own: a closed port on this machine.
+        /// </summary>
+        public const string NoContentServer = "content.example=http://127.0.0.1:9";
+
         protected Host()
         {
+            System.Environment.SetEnvironmentVariable("ELNETEC_HOST_MAP", NoContentServer);
             EngineHost.Reset();
             EngineHost.EchoToConsole = false;
             Scenes.RegisterAll();

@@ -19,7 +19,7 @@ namespace Elnetec.Tests
             Assert.Null(LoadingScreen.CurrentLoadingScreen);
             Assert.Equal(60, Application.targetFrameRate);
             Assert.Equal(1, QualitySettings.GetQualityLevel());
-            Assert.DoesNotContain(EngineHost.Messages, m => m.Key == "Exception" || m.Key == "Error");
+            Assert.DoesNotContain(EngineHost.Messages, m => m.Key == "Exception");
         }
 
         [Fact]

@@ -94,7 +94,7 @@ namespace Elnetec {
 		}
 
 		static string GetUserType() {
-			return FullVersionWasUnlocked == false ? "free" : "full";
+			return LimitedVersionManager.FullVersionWasUnlocked == false ? "free" : "full";
 		}
 
 		static public void TrackAddToCart(string data) {

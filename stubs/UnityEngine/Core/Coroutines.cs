@@ -63,6 +63,7 @@ namespace UnityEngine
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal Wait waiting;
         private float resumeTime;
+        private int yieldFrame;
         private object waitingFor;
         internal bool finished;
 
@@ -94,6 +95,9 @@ namespace UnityEngine
                     if (waitingFor is Coroutine c)
                         return c.finished;
                     return ((AsyncOperation)waitingFor).isDone;
+                case Wait.NextFrame:
+                    // A yield of null waits for a later frame, even when it was made during this frame's updates.
+                    return phase == Wait.NextFrame && Time.frameCount > yieldFrame;
                 default:
                     return waiting == phase;
             }
@@ -148,7 +152,10 @@ namespace UnityEngine
                 else if (current is Coroutine || current is AsyncOperation)
                     waiting = Wait.Other;
                 else
+                {
                     waiting = Wait.NextFrame;
+                    yieldFrame = Time.frameCount;
+                }
                 return;
             }
         }

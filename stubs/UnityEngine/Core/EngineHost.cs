@@ -29,6 +29,8 @@ namespace UnityEngine
             Input.Reset();
             Time.Reset();
             Application.Reset();
+            SystemInfo.deviceId = null;
+            Purchasing.StoreTestHook.nextPurchasePaid = false;
             Screen.width = 1920;
             Screen.height = 1080;
             Messages.Clear();
@@ -149,6 +151,15 @@ namespace UnityEngine
         {
             get { return Application.systemLanguage; }
             set { Application.systemLanguage = value; }
+        }
+
+        /// <summary>
+        /// The device's identifier (set null: this machine's).
+        /// </summary>
+        public static string DeviceUniqueIdentifier
+        {
+            get { return SystemInfo.deviceUniqueIdentifier; }
+            set { SystemInfo.deviceId = value; }
         }
 
         /// <summary>

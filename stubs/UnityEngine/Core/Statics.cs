@@ -14,14 +14,14 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup { get { return (float)(DateTime.UtcNow - started).TotalSeconds; } }
+        // The host's frames are the time that passes: real time is their unscaled sum.
+        public static float realtimeSinceStartup { get; private set; }
 
-        private static DateTime started = DateTime.UtcNow;
         private static float frameDeltaTime;
 
         internal static void Reset()
         {
-            time = deltaTime = fixedTime = frameDeltaTime = 0f;
+            time = deltaTime = fixedTime = frameDeltaTime = realtimeSinceStartup = 0f;
             frameCount = 0;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;
@@ -30,6 +30,7 @@ namespace UnityEngine
         internal static void BeginFrame(float delta)
         {
             frameCount++;
+            realtimeSinceStartup += delta;
             frameDeltaTime = deltaTime = delta * timeScale;
             time += deltaTime;
         }
@@ -356,9 +357,11 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
+        internal static string deviceId;
+
         public static string deviceUniqueIdentifier
         {
-            get { return Environment.MachineName.GetHashCode().ToString("x8") + "-stand-in-device"; }
+            get { return deviceId ?? Environment.MachineName.ToLowerInvariant() + "-stand-in-device"; }
         }
 
         public static int systemMemorySize { get { return 2048; } }

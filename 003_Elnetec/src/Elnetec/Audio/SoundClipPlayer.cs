@@ -51,7 +51,7 @@ namespace Elnetec.Audio
         float? stopTimestamp;
         float fadeOutStartingFadeMultiplier = 1;
         float fadeInStartingFadeMultiplier = 0;
-        float currentFadeMultiplier = 1;
+        float currentFadeMultiplier = 0;
         float smoothDampVelocity;
 
         /// <summary>

@@ -248,7 +248,7 @@ namespace Elnetec.Tweaks
             else
             {
                 int result;
-                if (type == typeof(int) && int.TryParse(value, out result))
+                if (type == typeof(int) && int.TryParse(value, System.Globalization.NumberStyles.Float, null, out result))
                 {
                     if (max)
                         slider.maxValue = result;
