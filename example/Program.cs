@@ -14,6 +14,9 @@ namespace Elnetec.Example
     {
         public static void Main(string[] args)
         {
+            // The content host is always looked for on this machine, where the README starts its stand-in.
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ELNETEC_HOST_MAP")))
+                Environment.SetEnvironmentVariable("ELNETEC_HOST_MAP", "content.example=http://127.0.0.1:8087");
             EngineHost.Reset();
             EngineHost.EchoToConsole = args.Contains("--log");
             Scenes.RegisterAll();
