@@ -6,10 +6,6 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        public AudioClip()
-        {
-        }
-
         /// <summary>
         /// Not part of the engine's API: a silent clip of the given length in seconds (0: unknown, never ends).
         /// </summary>
@@ -48,15 +44,6 @@ namespace UnityEngine
         public bool isPlaying
         {
             get { return playing; }
-        }
-
-        /// <summary>
-        /// The playback position in seconds.
-        /// </summary>
-        public float time
-        {
-            get { return position; }
-            set { position = value; }
         }
 
         /// <summary>

@@ -3,20 +3,12 @@ namespace UnityEngine
 {
     public struct ContactPoint2D
     {
-        public ContactPoint2D(Vector2 point, Vector2 normal)
-        {
-            this.point = point;
-            this.normal = normal;
-        }
-
         public Vector2 point { get; }
         public Vector2 normal { get; }
     }
 
     public class Collision2D
     {
-        private readonly GameObject other;
-
         /// <summary>
         /// A collision with the given collider (the other one), as the host raises it.
         /// </summary>
@@ -25,15 +17,6 @@ namespace UnityEngine
             this.collider = collider;
             this.relativeVelocity = relativeVelocity;
             this.contacts = contacts ?? new ContactPoint2D[0];
-        }
-
-        /// <summary>
-        /// A collision with an object that has no collider the host cares to name.
-        /// </summary>
-        public Collision2D(GameObject gameObject, Vector2 relativeVelocity, params ContactPoint2D[] contacts)
-            : this((Collider2D)null, relativeVelocity, contacts)
-        {
-            other = gameObject;
         }
 
         public Collider2D collider { get; }
@@ -54,13 +37,8 @@ namespace UnityEngine
             {
                 if (rigidbody != null)
                     return rigidbody.gameObject;
-                return collider != null ? collider.gameObject : other;
+                return collider != null ? collider.gameObject : null;
             }
-        }
-
-        public Transform transform
-        {
-            get { return gameObject != null ? gameObject.transform : null; }
         }
     }
 }

@@ -4,7 +4,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
 
         public virtual Bounds bounds
         {
@@ -43,11 +42,6 @@ namespace UnityEngine
         public Collider collider { get; }
         public Vector3 point { get; }
         public float distance { get; }
-
-        public Transform transform
-        {
-            get { return collider != null ? collider.transform : null; }
-        }
     }
 
     public static class Physics

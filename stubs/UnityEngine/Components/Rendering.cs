@@ -98,7 +98,6 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text { get; set; } = string.Empty;
-        public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
     }
 
     public class ParticleSystem : Component

@@ -82,11 +82,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Sprite()
-            : this(null)
-        {
-        }
-
         /// <summary>
         /// Not part of the engine's API: a blank sprite of 100 by 100 pixels (one unit square).
         /// </summary>

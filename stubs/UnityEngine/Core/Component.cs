@@ -37,11 +37,6 @@ namespace UnityEngine
             return attachedTo.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return attachedTo.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return attachedTo.GetComponents<T>();
@@ -60,11 +55,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             return attachedTo.GetComponentInParent<T>();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            attachedTo.SendMessage(methodName);
         }
 
         /// <summary>

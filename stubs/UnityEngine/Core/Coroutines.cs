@@ -31,14 +31,9 @@ namespace UnityEngine
     {
         private volatile bool done;
 
-        public bool allowSceneActivation = true;
-        public int priority;
-
         public event Action<AsyncOperation> completed;
 
         public virtual bool isDone { get { return done; } }
-
-        public float progress { get { return isDone ? 1f : 0f; } }
 
         internal void Complete()
         {

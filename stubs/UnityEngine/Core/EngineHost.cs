@@ -116,29 +116,10 @@ namespace UnityEngine
             Input.nextButton = pressed;
         }
 
-        /// <summary>
-        /// Holds a key down from the next frame until ReleaseKey; PressKey holds it for one frame.
-        /// </summary>
-        public static void HoldKey(KeyCode key)
-        {
-            Input.nextKeys.Add(key);
-        }
-
-        public static void ReleaseKey(KeyCode key)
-        {
-            Input.nextKeys.Remove(key);
-        }
-
         public static void PressKey(KeyCode key)
         {
             Input.nextKeys.Add(key);
             Input.releaseAfterFrame.Add(key);
-        }
-
-        public static DeviceOrientation DeviceOrientation
-        {
-            get { return Input.deviceOrientation; }
-            set { Input.deviceOrientation = value; }
         }
 
         public static RuntimePlatform Platform
@@ -160,15 +141,6 @@ namespace UnityEngine
         {
             get { return SystemInfo.deviceUniqueIdentifier; }
             set { SystemInfo.deviceId = value; }
-        }
-
-        /// <summary>
-        /// Screen size in pixels.
-        /// </summary>
-        public static void SetScreen(int width, int height)
-        {
-            Screen.width = width;
-            Screen.height = height;
         }
 
         /// <summary>

@@ -18,10 +18,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -32,8 +28,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get; private set; }
-
-        public GameObject gameObject { get { return this; } }
 
         public Scene scene { get { return new Scene(transform.root.gameObject.sceneData); } }
 

@@ -19,11 +19,6 @@ namespace UnityEngine
             set { objectName = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return instanceId;
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().FullName + ")";
@@ -77,12 +72,6 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, Time.time + t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj))
-                Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -104,11 +93,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             return Engine.LiveObjects().OfType<T>().ToArray();
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            return Engine.LiveObjects().FirstOrDefault(type.IsInstanceOfType);
         }
 
         public static T Instantiate<T>(T original) where T : Object

@@ -41,11 +41,6 @@ namespace UnityEngine.SceneManagement
 
         public int handle { get { return data == null ? 0 : data.handle; } }
 
-        public bool IsValid()
-        {
-            return data != null;
-        }
-
         public GameObject[] GetRootGameObjects()
         {
             var self = data;
@@ -168,11 +163,6 @@ namespace UnityEngine.SceneManagement
                 operation.Complete();
             });
             return operation;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            return UnloadSceneAsync(scene.name);
         }
 
         private static bool Known(string sceneName)

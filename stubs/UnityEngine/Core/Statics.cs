@@ -102,11 +102,6 @@ namespace UnityEngine
             releaseAfterFrame.Clear();
         }
 
-        public static bool GetMouseButton(int button)
-        {
-            return button == 0 && Input.button;
-        }
-
         public static bool GetMouseButtonDown(int button)
         {
             return button == 0 && Input.button && !previousButton;
@@ -248,16 +243,6 @@ namespace UnityEngine
             values[key] = value;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            values[key] = value;
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             return values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
@@ -281,10 +266,6 @@ namespace UnityEngine
         public static void DeleteAll()
         {
             values.Clear();
-        }
-
-        public static void Save()
-        {
         }
     }
 

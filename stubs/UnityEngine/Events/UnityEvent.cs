@@ -20,16 +20,6 @@ namespace UnityEngine.Events
                 (listeners ??= new List<Delegate>()).Add(call);
         }
 
-        internal void RemoveCall(Delegate call)
-        {
-            listeners?.RemoveAll(d => d.Equals(call));
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners?.Clear();
-        }
-
         // A snapshot, so a listener may add or remove listeners while the event runs; as in the
         // engine, a listener whose target object was destroyed is skipped.
         internal List<Delegate> Calls()
@@ -52,8 +42,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { AddCall(call); }
 
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
-
         public void Invoke()
         {
             foreach (UnityAction call in Calls())
@@ -66,8 +54,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
 
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
-
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in Calls())
@@ -79,8 +65,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
 
         public void Invoke(T0 arg0, T1 arg1)
         {

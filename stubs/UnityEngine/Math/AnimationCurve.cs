@@ -31,30 +31,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => m_Keys.Length;
-
-        public Keyframe this[int index] => m_Keys[index];
-
-        public int AddKey(float time, float value)
-        {
-            int index = 0;
-            while (index < m_Keys.Length && m_Keys[index].time < time)
-            {
-                index++;
-            }
-            if (index < m_Keys.Length && m_Keys[index].time == time)
-            {
-                return -1;
-            }
-            Keyframe[] grown = new Keyframe[m_Keys.Length + 1];
-            Array.Copy(m_Keys, 0, grown, 0, index);
-            Array.Copy(m_Keys, index, grown, index + 1, m_Keys.Length - index);
-            grown[index] = new Keyframe(time, value, 0f, 0f);
-            m_Keys = grown;
-            SmoothTangents(index);
-            return index;
-        }
-
         public float Evaluate(float time)
         {
             int count = m_Keys.Length;
@@ -135,39 +111,6 @@ namespace UnityEngine
                 }
                 m_Keys[j + 1] = key;
             }
-        }
-
-        private void SmoothTangents(int index)
-        {
-            // Like the engine's AddKey: the new key gets a smooth slope from its neighbours.
-            int count = m_Keys.Length;
-            if (count < 2)
-            {
-                return;
-            }
-            float slope;
-            if (index == 0)
-            {
-                slope = Slope(m_Keys[0], m_Keys[1]);
-            }
-            else if (index == count - 1)
-            {
-                slope = Slope(m_Keys[index - 1], m_Keys[index]);
-            }
-            else
-            {
-                slope = 0.5f * (Slope(m_Keys[index - 1], m_Keys[index]) + Slope(m_Keys[index], m_Keys[index + 1]));
-            }
-            Keyframe key = m_Keys[index];
-            key.inTangent = slope;
-            key.outTangent = slope;
-            m_Keys[index] = key;
-        }
-
-        private static float Slope(Keyframe a, Keyframe b)
-        {
-            float dx = b.time - a.time;
-            return dx == 0f ? 0f : (b.value - a.value) / dx;
         }
     }
 }

@@ -20,13 +20,6 @@ namespace UnityEngine
             m_Height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size)
-            : this(position.x, position.y, size.x, size.y)
-        {
-        }
-
-        public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-
         public float x
         {
             get { return m_XMin; }
@@ -51,23 +44,11 @@ namespace UnityEngine
             set { m_Height = value; }
         }
 
-        public Vector2 position
-        {
-            get { return new Vector2(m_XMin, m_YMin); }
-            set { m_XMin = value.x; m_YMin = value.y; }
-        }
-
         public Vector2 size
         {
             get { return new Vector2(m_Width, m_Height); }
             set { m_Width = value.x; m_Height = value.y; }
         }
-
-        public Vector2 center => new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f);
-
-        public Vector2 min => new Vector2(xMin, yMin);
-
-        public Vector2 max => new Vector2(xMax, yMax);
 
         public float xMin
         {
@@ -101,16 +82,6 @@ namespace UnityEngine
         {
             get { return m_Height + m_YMin; }
             set { m_Height = value - m_YMin; }
-        }
-
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         }
 
         public override string ToString()

@@ -131,7 +131,6 @@ namespace UnityEngine.Networking
 
         internal DownloadHandler() { }
 
-        public byte[] data { get { return bytes; } }
         public string text { get { var b = bytes; return b == null || b.Length == 0 ? string.Empty : Encoding.UTF8.GetString(b); } }
     }
 

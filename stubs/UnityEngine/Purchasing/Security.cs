@@ -5,16 +5,12 @@ namespace UnityEngine.Purchasing.Security
 {
     public class IAPSecurityException : Exception
     {
-        public IAPSecurityException() { }
-
         public IAPSecurityException(string message) : base(message) { }
     }
 
     public interface IPurchaseReceipt
     {
         string productID { get; }
-        DateTime purchaseDate { get; }
-        string transactionID { get; }
     }
 
     public class CrossPlatformValidator
