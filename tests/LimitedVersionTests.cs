@@ -120,7 +120,7 @@ namespace Elnetec.Tests
         }
 
         [Fact]
-        public void APaidAnswerIsRefusedByTheReceiptValidator()
+        public void APaidAnswerIsRefusedByTheValidatorAndUnlocksOnlyWithValidationOff()
         {
             var manager = LoadMain();
             var ui = manager.UI;
@@ -131,6 +131,25 @@ namespace Elnetec.Tests
             Assert.True(ui.PurchaseFailedPanel.activeSelf);
             Assert.False(LimitedVersionManager.FullVersionWasUnlocked);
             Assert.Contains(FirebaseAnalytics.Calls, c => c.StartsWith("LogEvent purchase_invalid_receipt"));
+            EngineHost.Run(ui.MessageShowDuration);
+
+            // In a test only: the game's own receipt check turned off, so the paid answer unlocks.
+            OpenPanel(manager);
+            InAppPurchaseController.StaticInstance.ValideReceipt = false;
+            StoreTestHook.AnswerNextPurchasePaid();
+            Hold(ui.BuyButton, 3.1f);
+            Assert.True(LimitedVersionManager.FullVersionWasUnlocked);
+            Assert.False(VersionConfig.IsFree);
+            Assert.Equal(ProductConfig.AllTypes, VersionConfig.Types);
+            Assert.True(ui.FullVersionUnlockedPanel.activeSelf);
+            Assert.False(ui.BigPanel.activeSelf);
+            Assert.DoesNotContain("FullVersion", PlayerPrefs.GetString(StoredText));
+
+            EngineHost.Run(1f);
+            Assert.False(CurrentCombination().FreeVersion);
+            manager.ShowFreeVersionBannerIfLocked();
+            Assert.False(ui.FreeVersionBanner.gameObject.activeSelf);
+            Assert.DoesNotContain(EngineHost.Messages, m => m.Key == "Exception");
         }
 
         [Fact]
