@@ -1,4 +1,3 @@
-using System.Linq;
 using Elnetec.Banner;
 using Elnetec.Localization;
 using Elnetec.Utilities;
@@ -31,8 +30,7 @@ namespace Elnetec.Example
             var hold = image.gameObject.AddComponent<PressAndHoldButton>();
             hold.RequiredDuration = 1f;
             hold.OnPressAndHoldEvent.AddListener(banner.OnPressAndHold);
-            canvas.scene.GetRootGameObjects().Select(go => go.GetComponent<IntroManager>()).First(intro => intro != null)
-                .OnBannerLeaving.AddListener(banner.Hide);
+            scene.Intro.OnBannerLeaving.AddListener(banner.Hide);
 
             var label = UI<Text>("Label", image.transform);
             label.text = "More games";

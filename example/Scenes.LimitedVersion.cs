@@ -15,14 +15,6 @@ namespace Elnetec.Example
 
         static partial void BuildLimitedVersion(MainScene scene)
         {
-            if (scene.VersionConfig == null)
-                scene.VersionConfig = Object<VersionConfig>("VersionConfig");
-            if (scene.VersionConfig.FreeVersionTypes == null || scene.VersionConfig.FreeVersionTypes.Length == 0)
-            {
-                scene.VersionConfig.Version = GameVersion.Freemium;
-                scene.VersionConfig.FreeVersionTypes = FreeTypes;
-            }
-
             scene.InAppPurchase = Object<InAppPurchaseController>("InAppPurchaseController");
             scene.InAppPurchase.ProductId = FullVersionProductId;
 
@@ -62,18 +54,12 @@ namespace Elnetec.Example
             scene.LimitedVersion = manager;
             manager.UI = ui;
             bannerButton.onClick.AddListener(manager.ShowPanel);
-            if (scene.Feeding != null)
-            {
-                scene.Feeding.LimitedVersionManager = manager;
-                scene.Feeding.ShowFreeVersionBannerAfterEveryRound = true;
-                manager.OnSuccessfulPurchase.AddListener(scene.Feeding.ReplaceCurrentTrashBinCombinationWithNewRandomCombination);
-                manager.OnSuccessfulPurchaseSilent.AddListener(scene.Feeding.ReplaceCurrentTrashBinCombinationWithNewRandomCombination);
-            }
-            if (scene.BadgeBook != null)
-            {
-                manager.OnSuccessfulPurchase.AddListener(scene.BadgeBook.RecreateTrashBinCells);
-                manager.OnSuccessfulPurchaseSilent.AddListener(scene.BadgeBook.RecreateTrashBinCells);
-            }
+            scene.Feeding.LimitedVersionManager = manager;
+            scene.Feeding.ShowFreeVersionBannerAfterEveryRound = true;
+            manager.OnSuccessfulPurchase.AddListener(scene.Feeding.ReplaceCurrentTrashBinCombinationWithNewRandomCombination);
+            manager.OnSuccessfulPurchaseSilent.AddListener(scene.Feeding.ReplaceCurrentTrashBinCombinationWithNewRandomCombination);
+            manager.OnSuccessfulPurchase.AddListener(scene.BadgeBook.RecreateTrashBinCells);
+            manager.OnSuccessfulPurchaseSilent.AddListener(scene.BadgeBook.RecreateTrashBinCells);
         }
 
         private static PressAndHoldButton PressAndHoldButton(string name, Transform parent)
