@@ -92,7 +92,7 @@ namespace UnityEngine
             for (var t = type; t != null && t.Assembly != engine; t = t.BaseType)
                 foreach (var field in t.GetFields(Fields))
                 {
-                    if (field.IsInitOnly || field.IsNotSerialized || !Serialized(field) || !CanCopy(field.FieldType, out _)
+                    if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false) || !Serialized(field) || !CanCopy(field.FieldType, out _)
                         || field.GetValue(target) != null || typeof(Object).IsAssignableFrom(field.FieldType))
                         continue;
                     var fieldType = field.FieldType;
@@ -124,7 +124,7 @@ namespace UnityEngine
             for (var t = type; t != null && t != typeof(Object) && t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var field in t.GetFields(Fields))
                 {
-                    if (field.IsInitOnly || field.IsNotSerialized || !Serialized(field))
+                    if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false) || !Serialized(field))
                         continue;
                     if (CanCopy(field.FieldType, out _))
                         field.SetValue(to, Copy(field.GetValue(from), field.FieldType, map, depth));
@@ -149,7 +149,7 @@ namespace UnityEngine
                 return CanCopy(element, out _);
             return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)
                 || typeof(Object).IsAssignableFrom(type) || typeof(UnityEventBase).IsAssignableFrom(type)
-                || (type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type) && !type.IsInterface
+                || (type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type) && !type.IsInterface
                     && (type.Namespace == null || !type.Namespace.StartsWith("System")));
         }
 
