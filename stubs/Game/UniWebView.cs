@@ -1,7 +1,6 @@
 // Stand-in for the UniWebView plug-in's web view component and message; not the real plug-in.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -116,27 +115,13 @@ public struct UniWebViewMessage
     public UniWebViewMessage(string rawMessage)
     {
         this.rawMessage = rawMessage;
-        args = new Dictionary<string, string>();
         var rest = rawMessage ?? string.Empty;
         var schemeEnd = rest.IndexOf("://", StringComparison.Ordinal);
-        scheme = schemeEnd < 0 ? string.Empty : rest.Substring(0, schemeEnd);
         rest = schemeEnd < 0 ? rest : rest.Substring(schemeEnd + 3);
         var queryStart = rest.IndexOf('?');
         path = Uri.UnescapeDataString(queryStart < 0 ? rest : rest.Substring(0, queryStart));
-        if (queryStart < 0)
-        {
-            return;
-        }
-        foreach (var pair in rest.Substring(queryStart + 1).Split('&', StringSplitOptions.RemoveEmptyEntries))
-        {
-            var equals = pair.IndexOf('=');
-            var key = Uri.UnescapeDataString(equals < 0 ? pair : pair.Substring(0, equals));
-            args[key] = equals < 0 ? string.Empty : Uri.UnescapeDataString(pair.Substring(equals + 1));
-        }
     }
 
     public string rawMessage { get; }
-    public string scheme { get; }
     public string path { get; }
-    public Dictionary<string, string> args { get; }
 }
