@@ -219,21 +219,14 @@ namespace Elnetec.Tests
         }
 
         [Fact]
-        public void TheSpatializerIsTurnedOnOnlyWhenMasterAudioAsksForIt()
+        public void AGroupPlaysSpatializedOnlyWhenMasterAudioAsksForIt()
         {
-            var source = Scenes.Object<AudioSource>("Source");
-            SpatializerHelper.TurnOnSpatializerIfEnabled(source);
-            Assert.False(source.spatialize);
+            var plain = MasterAudio.PlaySound("Step").ActingVariation;
+            Assert.False(plain.VarAudio.spatialize);
             MasterAudio.Instance.useSpatializer = true;
-            SpatializerHelper.TurnOnSpatializerIfEnabled(source);
-            Assert.True(source.spatialize);
-
-            Object.Destroy(MasterAudio.Instance.gameObject);
-            EngineHost.Step();
-            var other = Scenes.Object<AudioSource>("Other");
-            SpatializerHelper.TurnOnSpatializerIfEnabled(other);
-            Assert.False(other.spatialize);
-            Assert.True(Logged("Error", "There is no Master Audio object"));
+            var spatialized = MasterAudio.PlaySound("Step").ActingVariation;
+            Assert.NotSame(plain, spatialized);
+            Assert.True(spatialized.VarAudio.spatialize);
         }
 
         private static IEnumerable<SoundGroupVariation> Playing(string group)

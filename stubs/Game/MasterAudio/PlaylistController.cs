@@ -70,6 +70,7 @@ namespace DarkTonic.MasterAudio
             AudioSource audio = GetComponent<AudioSource>();
             if (audio != null)
             {
+                SpatializerHelper.TurnOnSpatializerIfEnabled(audio);
                 audio.Play();
             }
         }

@@ -119,6 +119,7 @@ namespace DarkTonic.MasterAudio
             {
                 audio.pitch = newPitch;
                 audio.volume = volume;
+                SpatializerHelper.TurnOnSpatializerIfEnabled(audio);
                 audio.Play();
                 if (audio.clip != null)
                 {
