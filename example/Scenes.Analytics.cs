@@ -30,8 +30,9 @@ namespace Elnetec.Example
             var analytics = Object("Analytics");
             scene.Analytics = analytics.AddComponent<AnalyticsTracker>();
             scene.Analytics.SceneAutoLogDiscard = new[] { "LoadingScreen" };
-            scene.TrackSingleEvent = analytics.AddComponent<TrackSingleEvent>();
-            scene.Attribution = Object<SearchAdsAttribution>("SearchAdsAttribution");
+            var events = analytics.AddComponent<TrackSingleEvent>();
+            scene.ParentsPage.OnOpen.AddListener(() => events.TrackEvent("parents_page_opened"));
+            Object<SearchAdsAttribution>("SearchAdsAttribution");
         }
 
         static partial void BuildSound()
@@ -60,7 +61,5 @@ namespace Elnetec.Example
     public partial class MainScene
     {
         public AnalyticsTracker Analytics;
-        public TrackSingleEvent TrackSingleEvent;
-        public SearchAdsAttribution Attribution;
     }
 }

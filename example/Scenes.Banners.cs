@@ -9,14 +9,12 @@ namespace Elnetec.Example
     public static partial class Scenes
     {
         /// <summary>
-        /// The language picker, the texts and images that follow the stored language, and the more-games banners: the
-        /// canvas banner (hidden when the intro's banner leaves), the older world banner with its hold button, and the
-        /// corner kept at the camera's bottom-left.
+        /// The texts and images that follow the stored language, and the more-games banners: the canvas banner (hidden
+        /// when the intro's banner leaves), the older world banner with its hold button (leaving when the intro's banner
+        /// leaves), and the corner kept at the camera's bottom-left.
         /// </summary>
         static partial void BuildBanners(MainScene scene)
         {
-            Object<LanguageCode>("LanguageCode");
-
             var canvas = new GameObject("MoreGamesCanvas", typeof(RectTransform));
             canvas.AddComponent<Canvas>();
             var image = UI<RawImage>("MoreGamesBanner", canvas.transform);
@@ -69,6 +67,8 @@ namespace Elnetec.Example
             collider.center = new Vector3(1.5f, 0.75f, 0f);
             collider.size = new Vector3(3f, 1.5f, 1f);
             dynamBan.gameObject.AddComponent<ButtonActionCSharp>().WaitTime = 1f;
+            DynamBanCSharp.gamehasStarted = false;
+            scene.Intro.OnBannerLeaving.AddListener(() => DynamBanCSharp.gamehasStarted = true);
         }
     }
 }

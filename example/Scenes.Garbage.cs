@@ -75,7 +75,6 @@ namespace Elnetec.Example
             scene.Intro.OnIntroFinished.AddListener(feeding.IntroFinished);
 
             var combinations = Object("TrashBinCombinations", world.transform);
-            scene.TrashBinCombinations = combinations;
             foreach (var types in combinationTypes)
             {
                 var combination = Object<TrashBinCombination>("TrashBinCombination", combinations.transform);
@@ -96,15 +95,12 @@ namespace Elnetec.Example
             var basket = Object("Basket", world.transform);
             basket.AddComponent<SpriteRenderer>().sprite = new Sprite("basket");
             basket.transform.position = basketPosition;
-            scene.Basket = basket;
 
             var usedProducts = Object("UsedProductContainer", world.transform);
-            scene.UsedProductContainer = usedProducts.transform;
             var blockers = Object("UsedProductColliders", world.transform);
             var floor = Object<BoxCollider2D>("Floor", blockers.transform);
             floor.transform.position = new Vector3(0f, -6.5f, 0f);
             floor.size = new Vector2(40f, 2f);
-            scene.UsedProductColliders = blockers;
 
             // The crane, its control and the picnic spot belong to the roof and picnic parts, which complete them; the
             // round needs them from its start.
@@ -132,7 +128,7 @@ namespace Elnetec.Example
             var canvas = new GameObject("GarbageCanvas", typeof(RectTransform));
             canvas.AddComponent<Canvas>();
             scene.GarbageCanvas = canvas.GetComponent<RectTransform>();
-            feeding.RewardPanel = scene.RewardPanel = RewardPanel(scene.GarbageCanvas);
+            feeding.RewardPanel = RewardPanel(scene.GarbageCanvas);
             feeding.BadgeBook = scene.BadgeBook = BadgeBook(scene.GarbageCanvas);
         }
 
@@ -143,7 +139,7 @@ namespace Elnetec.Example
             scene.VersionConfig.Version = GameVersion.Freemium;
             scene.VersionConfig.FreeVersionTypes = FreeTypes;
 
-            scene.RewardProgress = configs.AddComponent<RewardProgress>();
+            configs.AddComponent<RewardProgress>();
 
             scene.ProductConfig = configs.AddComponent<ProductConfig>();
             scene.ProductConfig.Configs = ProductConfig.AllTypes.SelectMany(type =>
@@ -155,7 +151,6 @@ namespace Elnetec.Example
                     }))).ToArray();
 
             var trashBins = configs.AddComponent<TrashBinConfig>();
-            scene.TrashBinConfig = trashBins;
             trashBins.SmallFlowerPrefabs = FlowerPrefabs("flower_small", 3);
             trashBins.MediumFlowerPrefabs = FlowerPrefabs("flower_medium", 2);
             trashBins.BigFlowerPrefabs = FlowerPrefabs("flower_big", 2);
@@ -347,14 +342,7 @@ namespace Elnetec.Example
         public FeedingManager Feeding;
         public VersionConfig VersionConfig;
         public ProductConfig ProductConfig;
-        public TrashBinConfig TrashBinConfig;
-        public RewardProgress RewardProgress;
-        public GameObject TrashBinCombinations;
-        public GameObject Basket;
-        public Transform UsedProductContainer;
-        public GameObject UsedProductColliders;
         public RectTransform GarbageCanvas;
-        public RewardPanel RewardPanel;
         public BadgeBook BadgeBook;
     }
 }

@@ -51,7 +51,6 @@ namespace Elnetec.Example
             ui.MessageShowDuration = 3f;
 
             var manager = Object<LimitedVersionManager>("LimitedVersionManager");
-            scene.LimitedVersion = manager;
             manager.UI = ui;
             bannerButton.onClick.AddListener(manager.ShowPanel);
             scene.Feeding.LimitedVersionManager = manager;
@@ -82,6 +81,5 @@ namespace Elnetec.Example
     public partial class MainScene
     {
         public InAppPurchaseController InAppPurchase;
-        public LimitedVersionManager LimitedVersion;
     }
 }

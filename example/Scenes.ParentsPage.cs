@@ -37,6 +37,8 @@ namespace Elnetec.Example
             page.WebView = Object<UniWebView>("ParentsPageWebView", canvas.transform);
             open.onClick.AddListener(page.Open);
             close.onClick.AddListener(page.Close);
+            scene.Feeding.OnCraneStartsMovingToRoof.AddListener(page.Hide);
+            scene.Feeding.OnFinishedScrollingToGarbage.AddListener(page.Show);
             scene.ParentsPage = page;
 
             var tab = Object("ParentsTab");
@@ -61,7 +63,6 @@ namespace Elnetec.Example
             parents.closeButton = tabClose;
             parents.DisableWhenOpen = new[] { canvas, hint };
             parents.SendTrackingEvent = "ParentsPageOpened";
-            scene.ParentsTab = parents;
 
             Object<BackButtonHandler>("BackButtonHandler").BackSound = "Back";
         }
@@ -70,6 +71,5 @@ namespace Elnetec.Example
     public partial class MainScene
     {
         public ParentsPage ParentsPage;
-        public webViewParents ParentsTab;
     }
 }

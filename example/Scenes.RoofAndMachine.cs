@@ -145,7 +145,6 @@ namespace Elnetec.Example
                 position.MainCamera = camera;
                 position.transform.position = screen.Value;
             }
-            scene.CameraManager = cameraManager;
 
             // The garbage part made the crane, its anchor and its control; here they are completed. The crane hangs
             // from its top: a dynamic body whose hook (Anchor) the joint holds offscreen until the round's last type is eaten.
@@ -168,7 +167,6 @@ namespace Elnetec.Example
             craneTop.gameObject.AddComponent<SpriteRenderer>().sprite = new Sprite("crane_top");
             var craneTopTarget = Object("CraneTopTarget", world).transform;
             craneTopTarget.position = new Vector3(0f, 14f, 0f);
-            scene.CraneTop = craneTop;
             feeding.CraneControlBanja.transform.position = new Vector3(11f, -3f, 0f);
             feeding.CraneControlBanja.AddComponent<SpriteRenderer>().sprite = new Sprite("crane_control_banja");
             var craneControlAnimator = feeding.CraneControlBanja.AddComponent<Animator>();
@@ -192,7 +190,6 @@ namespace Elnetec.Example
             chute.FlyingDuration = 1f;
             chute.FlyingProductPeriod = 0.1f;
             chute.NumberOfFlyingProducts = 10;
-            scene.Chute = chute;
 
             var machineManager = Object<MachineManager>("MachineManager", world);
             machineManager.ProductToMachineScene = ProductConfig.AllTypes
@@ -204,8 +201,6 @@ namespace Elnetec.Example
             machineManager.ShowAnimationCurve = Ease(0.5f);
             var eject = Art("EjectButton", machineManager.Instruments, new Vector3(6f, 0f, 0f)).gameObject.AddComponent<PointerEventTrigger>();
             eject.gameObject.AddComponent<BoxCollider2D>();
-            scene.MachineManager = machineManager;
-            scene.EjectButton = eject;
 
             var playlist = Object<PlaylistController>("MachinePlaylist");
             playlist.gameObject.AddComponent<AudioSource>();
@@ -234,12 +229,10 @@ namespace Elnetec.Example
                 trigger.OnSetOn.AddListener(() => factory.OnActiveButton(id));
                 trigger.OnSetOff.AddListener(() => factory.OnDeactivateButton(id));
             }
-            scene.Factory = factory;
 
             var machineBanjaContainer = Object<AnchorToViewportPoint>("MachineBanjaContainer", world);
             machineBanjaContainer.ViewportPoint = new Vector2(0.5f, 0f);
             machineBanjaContainer.MainCamera = camera;
-            scene.MachineBanjaContainer = machineBanjaContainer;
             scene.MachineBanja = EngineHost.CreatePrefab("MachineBanja", root =>
             {
                 root.AddComponent<SpriteRenderer>().sprite = new Sprite("machine_banja");
@@ -366,13 +359,6 @@ namespace Elnetec.Example
 
     public partial class MainScene
     {
-        public CameraManager CameraManager;
-        public Rigidbody2D CraneTop;
-        public FactoryChute Chute;
-        public MachineManager MachineManager;
-        public PointerEventTrigger EjectButton;
-        public FactoryController Factory;
-        public AnchorToViewportPoint MachineBanjaContainer;
         public PopinBanja MachineBanja;
         public PicnicManager Picnic;
         public NewProductManager NewProduct;

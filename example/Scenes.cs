@@ -1,4 +1,5 @@
 using Elnetec;
+using Elnetec.Localization;
 using Elnetec.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
@@ -61,6 +62,7 @@ namespace Elnetec.Example
             manager.Fade = fade;
             manager.TimeUntilFadeOut = 2f;
             Object<SetTargetFrameRate>("TargetFrameRate");
+            Object<LanguageCode>("LanguageCode");
         }
 
         public static void LoadingScreen()
@@ -97,7 +99,6 @@ namespace Elnetec.Example
             BuildParentsPage(scene);
             BuildBanners(scene);
             BuildAnalytics(scene);
-            BuildTweaksPanel(scene);
         }
 
         static partial void BuildGarbageScreen(MainScene scene);
@@ -106,7 +107,6 @@ namespace Elnetec.Example
         static partial void BuildParentsPage(MainScene scene);
         static partial void BuildBanners(MainScene scene);
         static partial void BuildAnalytics(MainScene scene);
-        static partial void BuildTweaksPanel(MainScene scene);
 
         private static void Intro(MainScene scene)
         {
@@ -129,7 +129,7 @@ namespace Elnetec.Example
             intro.BannerLeavingOffset = new Vector2(0f, 600f);
             intro.PlayButton = (RectTransform)play.transform;
             intro.TargetScale = new Vector3(1.1f, 1.1f, 1f);
-            intro.PlayButtonPulse = new CurveAndDuration(AnimationCurve.EaseInOut(0f, 0f, 1f, 1f), 0.5f);
+            intro.PlayButtonPulse = new CurveAndDuration(new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f)), 1f);
             intro.IntroBanjaContainer = container;
             intro.IntroBanja = EngineHost.CreatePrefab("IntroBanja", root =>
             {

@@ -4,6 +4,7 @@ using Elnetec.Example;
 using Fabric.Answers;
 using Firebase.Analytics;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using UnityAnalytics = UnityEngine.Analytics.Analytics;
 
@@ -26,13 +27,14 @@ namespace Elnetec.Tests
             StartGame();
             Assert.Contains("SetCurrentScreen Main", FirebaseAnalytics.Calls);
 
-            Object.FindObjectOfType<TrackSingleEvent>().TrackEvent("parents_opened");
+            System.Environment.SetEnvironmentVariable("ELNETEC_HOST_MAP", NoContentServer + ",parents.example=http://127.0.0.1:9");
+            PointerHost.Press(Object.FindObjectOfType<ParentsPage>().Background.Find("OpenButton").gameObject, Vector2.zero);
             AnalyticsTracker.TrackEvent("picked_trashbin", new Dictionary<string, object> { { "count", 3 }, { "type", "Glass" } });
             AnalyticsTracker.TrackScreen("Feeding");
 
-            Assert.Contains("LogEvent parents_opened user_type=free", FirebaseAnalytics.Calls);
+            Assert.Contains("LogEvent parents_page_opened user_type=free", FirebaseAnalytics.Calls);
             Assert.Contains("LogEvent picked_trashbin user_type=free count=3 type=Glass", FirebaseAnalytics.Calls);
-            Assert.Equal(new[] { "parents_opened", "picked_trashbin" }, UnityAnalytics.CustomEvents.Select(e => e.name));
+            Assert.Equal(new[] { "parents_page_opened", "picked_trashbin" }, UnityAnalytics.CustomEvents.Select(e => e.name));
             Assert.Contains("LogCustom picked_trashbin count=3 type=Glass", Answers.Calls);
             Assert.Contains("SetCurrentScreen Feeding", FirebaseAnalytics.Calls);
             Assert.Equal("LogLevelEnd Main", Answers.Calls.Last());

@@ -70,8 +70,9 @@ namespace Elnetec.Tests
 
             EngineHost.Run(1f);
             Assert.Equal(resting, intro.Banner.anchoredPosition);
-            EngineHost.Run(0.3f);
-            Assert.NotEqual(Vector3.one, intro.PlayButton.localScale);
+            Assert.True(EngineHost.RunUntil(() => intro.PlayButton.localScale.x > 1.09f, 1f));
+            Assert.True(EngineHost.RunUntil(() => intro.PlayButton.localScale.x < 1.01f, 1f));
+            Assert.True(EngineHost.RunUntil(() => intro.PlayButton.localScale.x > 1.05f, 1f));
             PointerHost.Click(intro.PlayButton.gameObject, Vector2.zero);
             var banja = container.GetComponentInChildren<PopinBanja>();
             Assert.Equal(new[] { "MoveIn" }, banja.BanjaAnimator.Triggers);
@@ -79,6 +80,7 @@ namespace Elnetec.Tests
             Assert.True(EngineHost.RunUntil(() => !intro.IsIntro, 5f));
             Assert.Equal(resting + intro.BannerLeavingOffset, intro.Banner.anchoredPosition);
             Assert.True(EngineHost.RunUntil(() => banja == null, 5f));
+            Assert.Equal(Vector3.one, intro.PlayButton.localScale);
             var product = NextProduct();
             Assert.Contains(product.Type, RoundBins().Select(b => b.Type));
             Assert.DoesNotContain(EngineHost.Messages, m => m.Key == "Exception");

@@ -110,7 +110,6 @@ namespace Elnetec.Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("ELNETEC_HOST_MAP", previousHostMap);
-            DynamBanCSharp.gamehasStarted = false;
         }
 
         private static void MapContentHostTo(string address)
@@ -134,20 +133,19 @@ namespace Elnetec.Tests
         }
 
         [Fact]
-        public void AnEnglishDeviceTakesTheServersLanguageAndTextsFollowIt()
+        public void TheLanguageIsPickedAtTheSplashSoTheFirstLaunchShowsItsTexts()
         {
+            EngineHost.SystemLanguage = SystemLanguage.Swedish;
             server.Serve(country: "fr");
-            SceneManager.LoadScene("Main");
-            Assert.True(EngineHost.RunUntil(() => PlayerPrefs.GetString("LanguageCode", "") == "fr"));
-            Assert.True(Logged("Log", "Detected language by ip: fr"));
-            Assert.True(Asked("/app_dynamic_content/utils/get-country-code/ -> 200"));
+            SceneManager.LoadScene("Splash");
+            Assert.True(EngineHost.RunUntil(() => Banner() != null));
+            Assert.Equal("se", PlayerPrefs.GetString("LanguageCode"));
 
-            SceneManager.LoadScene("Main");
             EngineHost.Step();
             var banner = Banner().transform;
-            Assert.Equal("Plus de jeux", banner.Find("Label").GetComponent<Text>().text);
-            Assert.Equal("ribbon_fr", banner.Find("Ribbon").GetComponent<Image>().sprite.name);
-            Assert.True(EngineHost.RunUntil(() => Asked("t=target&f=unity&fg=elnetec&v=2&p=android&l=fr -> 200")));
+            Assert.Equal("Fler spel", banner.Find("Label").GetComponent<Text>().text);
+            Assert.Equal("ribbon_se", banner.Find("Ribbon").GetComponent<Image>().sprite.name);
+            Assert.True(EngineHost.RunUntil(() => Asked("t=target&f=unity&fg=elnetec&v=2&p=android&l=se -> 200")));
         }
 
         [Theory]
@@ -163,7 +161,7 @@ namespace Elnetec.Tests
             if (country == null)
                 MapContentHostTo(server.ClosedAddress);
 
-            SceneManager.LoadScene("Main");
+            SceneManager.LoadScene("Splash");
             Assert.True(EngineHost.RunUntil(() => Logged("Log", "LanguageCode = ") || Logged("Log", "UnityWebRequest error")));
             EngineHost.Step();
 
@@ -258,7 +256,7 @@ namespace Elnetec.Tests
         }
 
         [Fact]
-        public void TheOlderBannerRisesOpensOnAHeldPressOnlyAndLeavesWhenAGameStarts()
+        public void TheOlderBannerRisesOpensOnAHeldPressOnlyAndLeavesWhenPlayIsPressed()
         {
             server.Serve();
             SceneManager.LoadScene("Main");
@@ -287,8 +285,17 @@ namespace Elnetec.Tests
             var corner = UnityEngine.Object.FindObjectOfType<BannerPos>().transform.position;
             Assert.Equal(Camera.main.ViewportToWorldPoint(new Vector3(0f, 0f, 9f)), corner);
 
-            DynamBanCSharp.gamehasStarted = true;
+            IntroManager.StartIntro();
+            EngineHost.Run(2f);
+            Assert.NotNull(dynamBan);
+            PointerHost.Click(IntroManager.Instance.PlayButton.gameObject, Vector2.zero);
             Assert.True(EngineHost.RunUntil(() => dynamBan == null, 1f));
+
+            SceneManager.LoadScene("Main");
+            EngineHost.Step();
+            dynamBan = UnityEngine.Object.FindObjectOfType<DynamBanCSharp>();
+            Assert.True(EngineHost.RunUntil(() => dynamBan.isDone));
+            Assert.True(dynamBan.GetComponent<Renderer>().enabled);
         }
     }
 }

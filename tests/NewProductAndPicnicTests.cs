@@ -9,7 +9,7 @@ namespace Elnetec.Tests
 {
     public class NewProductAndPicnicTests : Host
     {
-        private static GameObject Eject
+        internal static GameObject Eject
         {
             get { return MachineManager.Instance.Instruments.GetComponentInChildren<PointerEventTrigger>().gameObject; }
         }

@@ -32,8 +32,8 @@ namespace Elnetec.Tests
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
             Task.Run(Serve);
-            Environment.SetEnvironmentVariable("ELNETEC_HOST_MAP", "parents.example=http://127.0.0.1:" + port);
-            EngineHost.SystemLanguage = SystemLanguage.German;
+            Environment.SetEnvironmentVariable("ELNETEC_HOST_MAP", NoContentServer + ",parents.example=http://127.0.0.1:" + port);
+            LanguageCode.Current = "de";
         }
 
         public void Dispose()
@@ -158,6 +158,22 @@ namespace Elnetec.Tests
             EngineHost.Run(1f);
             Assert.Equal(page.ClosedHeight, Height(page));
             Assert.Equal("Main", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void TheCraneLiftHidesThePanelAndTheNextRoundsBasketShowsIt()
+        {
+            CraneAndMachineTests.ReachTheMachine(ProductType.Paper);
+            var page = UnityEngine.Object.FindObjectOfType<ParentsPage>();
+            Assert.Equal(page.HiddenHeight, Height(page));
+
+            UnityEngine.EventSystems.PointerHost.Press(NewProductAndPicnicTests.Eject, Vector2.zero);
+            Assert.True(EngineHost.RunUntil(() => CraneAndMachineTests.CameraIsAt(CameraPosition.Screen.Picnic), 10f));
+            Assert.Equal(page.HiddenHeight, Height(page));
+            Assert.True(EngineHost.RunUntil(() => CraneAndMachineTests.CameraIsAt(CameraPosition.Screen.Garbage), 20f));
+            Assert.True(EngineHost.RunUntil(() => Height(page) == page.ClosedHeight, 2f));
+            UnityEngine.EventSystems.PointerHost.Press(page.Background.Find("OpenButton").gameObject, Vector2.zero);
+            Assert.True(EngineHost.RunUntil(() => page.WebView.IsShowing, 5f));
         }
 
         private static webViewParents LoadTab()

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Random (not the real engine): seedable random numbers, backed by System.Random.
+// Stand-in for the engine's Random (not the real engine): random numbers, backed by System.Random.
 using System;
 
 namespace UnityEngine
