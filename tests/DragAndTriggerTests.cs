@@ -150,17 +150,49 @@ namespace Elnetec.Tests
             far.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D(other, new Vector2(1f, 0f)));
             Assert.Equal(new[] { 0.5f, 1f }, impacts);
 
+            // Two contacts leaving start one fade; contact going on stops it before its end.
+            int slideEnds = 0;
+            hit.SlidingSmoothTime = 0.1f;
+            hit.OnSlideEnd.AddListener(() => slideEnds++);
+            hit.GetComponent<Rigidbody2D>().velocity = new Vector2(1f, 0f);
+            var sliding = new Collision2D(other, Vector2.zero, new ContactPoint2D());
+            for (int i = 0; i < 20; i++)
+            {
+                hit.gameObject.SendMessage("OnCollisionStay2D", sliding);
+                EngineHost.Step(0.02f);
+            }
+            hit.gameObject.SendMessage("OnCollisionExit2D", sliding);
+            hit.gameObject.SendMessage("OnCollisionExit2D", sliding);
+            EngineHost.Run(2f, 0.02f);
+            Assert.Equal(1, slideEnds);
+            for (int i = 0; i < 20; i++)
+            {
+                hit.gameObject.SendMessage("OnCollisionStay2D", sliding);
+                EngineHost.Step(0.02f);
+            }
+            hit.gameObject.SendMessage("OnCollisionExit2D", sliding);
+            EngineHost.Step(0.02f);
+            hit.gameObject.SendMessage("OnCollisionStay2D", sliding);
+            EngineHost.Run(2f, 0.02f);
+            Assert.Equal(1, slideEnds);
+
             var zone = Scenes.Object<TriggerColliderEventTrigger2D>("Zone");
             var entered = new List<Collider2D>();
+            var exited = new List<Collider2D>();
             zone.OnTriggerEnterEvent2D.AddListener(entered.Add);
+            zone.OnTriggerExitEvent2D.AddListener(exited.Add);
             GameObject source = null;
             zone.OnTriggerExitWithSource2D.AddListener((go, c) => source = go);
+            var second = far.gameObject.AddComponent<BoxCollider2D>();
             zone.gameObject.SendMessage("OnTriggerEnter2D", other);
-            zone.gameObject.SendMessage("OnTriggerEnter2D", far.gameObject.AddComponent<BoxCollider2D>());
+            zone.gameObject.SendMessage("OnTriggerEnter2D", second);
+            zone.gameObject.SendMessage("OnTriggerEnter2D", other);
             EngineHost.Step();
             zone.gameObject.SendMessage("OnTriggerEnter2D", other);
             zone.gameObject.SendMessage("OnTriggerExit2D", other);
-            Assert.Equal(new[] { other, other }, entered);
+            zone.gameObject.SendMessage("OnTriggerExit2D", second);
+            Assert.Equal(new[] { other, second, other }, entered);
+            Assert.Equal(new[] { other, second }, exited);
             Assert.Equal(zone.gameObject, source);
         }
 
@@ -223,7 +255,7 @@ namespace Elnetec.Tests
             EngineHost.Run(0.04f, 0.02f);
             Assert.Equal((1, 1), (starts, outOfRange));
             Assert.Equal(0.06f, moves[0], 0.001f);
-            Assert.Equal(moves.Sum() / 10f, Assert.Single(stationary), 4);
+            Assert.Equal(moves.Average(), Assert.Single(stationary), 4);
         }
 
         [Fact]

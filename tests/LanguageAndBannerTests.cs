@@ -206,8 +206,11 @@ namespace Elnetec.Tests
             server.Serve();
             SceneManager.LoadScene("Main");
             EngineHost.Step();
+            int movingIn = 0;
+            Banner().OnMovingIn.AddListener(() => movingIn++);
             IntroManager.StartIntro();
             Assert.True(EngineHost.RunUntil(() => BannerPosition() == Onscreen));
+            Assert.Equal(1, movingIn);
             Assert.NotNull(Banner().BannerImage.texture);
             Assert.True(Asked("t=image&f=unity&fg=elnetec&v=2&p=android&tgt=recycling_friends&l=en&w=1920&h=1080&dpi="));
             Assert.True(Asked("t=destination&f=unity&fg=elnetec&v=2&p=android&tgt=recycling_friends&l=en -> 200"));

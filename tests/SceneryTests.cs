@@ -205,11 +205,13 @@ namespace Elnetec.Tests
             mover.AnimateLocalPosition(new Vector3(2f, 0f, 0f), curve, () => done++);
             mover.CallAfterFrames(3, () => calls += 10);
             mover.CallNextFrame(() => calls++);
+            mover.CallAtEndOfFrame(() => calls += 100);
+            Assert.Equal(0, calls);
             EngineHost.Step();
-            Assert.Equal(1, calls);
+            Assert.Equal(101, calls);
             EngineHost.Step();
             EngineHost.Step();
-            Assert.Equal(11, calls);
+            Assert.Equal(111, calls);
             EngineHost.Run(0.5f);
             Assert.Equal((1, new Vector3(2f, 0f, 0f)), (done, mover.transform.localPosition));
 
@@ -220,7 +222,7 @@ namespace Elnetec.Tests
             Assert.Null(mover.CallAfterFrames(0, () => calls++));
             mover.gameObject.SetActive(true);
             EngineHost.Run(1f);
-            Assert.Equal((1, 11), (done, calls));
+            Assert.Equal((1, 111), (done, calls));
 
             var throttle = new ThrottledAction { MinPeriod = 1f };
             int runs = 0;

@@ -100,8 +100,12 @@ namespace Elnetec.Tests
             Assert.False(clip.IsPlaying);
             clip.AllowMultiTrigger = true;
             clip.Play2D(0.5f);
+            EngineHost.Run(0.5f);
             clip.Play2D(0.5f);
             Assert.Equal(2, Playing("Banja_voice_Hello").Count());
+            EngineHost.Run(0.6f);
+            Assert.Single(Playing("Banja_voice_Hello"));
+            Assert.True(clip.IsPlaying);
             clip.Stop();
             Assert.False(clip.IsPlaying);
 
@@ -212,10 +216,20 @@ namespace Elnetec.Tests
             Assert.Equal(0f, mixer.ExposedParameters["MusicVolume"]);
             Assert.Equal(-5f, mixer.ExposedParameters["EffectsVolume"]);
 
-            adjuster.VariablesToAdjust.Add("Missing");
+            adjuster.VariablesToAdjust.Insert(0, "Missing");
             go.SetActive(false);
             go.SetActive(true);
             Assert.True(Logged("Error", "Exposed variable Missing does not exist"));
+            adjuster.AdjustVariable();
+            adjuster.RestoreVariable();
+            Assert.Equal(0f, mixer.ExposedParameters["MusicVolume"]);
+            Assert.Equal(-5f, mixer.ExposedParameters["EffectsVolume"]);
+        }
+
+        [Fact]
+        public void UnsafeCharactersAreEscapedOnce()
+        {
+            Assert.Equal("Tom &amp; &quot;Jerry&apos;s&quot;", UtilStrings.ReplaceUnsafeChars("Tom & \"Jerry's\""));
         }
 
         [Fact]

@@ -15,6 +15,8 @@ namespace Elnetec.Tests
             [Tweakable]
             public float Speed = 4f;
             [Tweakable]
+            public float SmoothingOfTheDialWhenTurnedQuickly;
+            [Tweakable]
             public bool On;
             [Tweakable]
             public string Title = "knob";
@@ -54,7 +56,7 @@ namespace Elnetec.Tests
         {
             var rows = LoadPanelScene();
 
-            string[] members = { "Count", "On", "Speed", "Title" }, body = { "AngularDrag", "GravityScale", "LinearDrag", "Mass", "UseAutoMass" };
+            string[] members = { "Count", "On", "SmoothingOfTheDialWhenTurnedQuickly", "Speed", "Title" }, body = { "AngularDrag", "GravityScale", "LinearDrag", "Mass", "UseAutoMass" };
             var expected = new[] { "Knob_header" }.Concat(members.Select(m => "Knob_" + m))
                 .Concat(new[] { "Other_header" }).Concat(members.Select(m => "Other_" + m))
                 .Concat(new[] { "TweakableRigidbody2D_header" }).Concat(body.Select(m => "TweakableRigidbody2D_" + m));
@@ -64,6 +66,7 @@ namespace Elnetec.Tests
             var knob = Named("Knob");
             var speed = rows.Find("Knob_Speed");
             Assert.Equal("Speed", speed.Find("Label").GetComponent<Text>().text);
+            Assert.Equal("SmoothingOfTheDialWh…", rows.Find("Knob_SmoothingOfTheDialWhenTurnedQuickly/Label").GetComponent<Text>().text);
             Assert.Equal(4f, speed.GetComponentInChildren<Slider>().value);
             speed.GetComponentInChildren<Slider>().value = 6.5f;
             rows.Find("Knob_On").GetComponent<Toggle>().isOn = true;
@@ -91,7 +94,7 @@ namespace Elnetec.Tests
         {
             var rows = LoadPanelScene(onlyFromList: true);
             var knob = Named("Knob");
-            Assert.Equal(new[] { "Knob_header", "Knob_Count", "Knob_On", "Knob_Speed", "Knob_Title" }, RowNames(rows));
+            Assert.Equal(new[] { "Knob_header", "Knob_Count", "Knob_On", "Knob_SmoothingOfTheDialWhenTurnedQuickly", "Knob_Speed", "Knob_Title" }, RowNames(rows));
 
             var count = rows.Find("Knob_Count");
             var slider = count.GetComponentInChildren<Slider>();
@@ -115,7 +118,7 @@ namespace Elnetec.Tests
 
             Object.FindObjectOfType<TweakableUIManager>().RefreshTweakableAttributes();
             EngineHost.Step();
-            Assert.Equal(5, RowNames(rows).Length);
+            Assert.Equal(6, RowNames(rows).Length);
         }
     }
 }

@@ -15,9 +15,9 @@ namespace DarkTonic.MasterAudio {
         /// Source must not be null.
         /// </summary>
         public static string ReplaceUnsafeChars(string source) {
+            source = source.Replace("&", "&amp;");
             source = source.Replace("'", "&apos;");
             source = source.Replace("\"", "&quot;");
-            source = source.Replace("&", "&amp;");
 
             return source;
         }

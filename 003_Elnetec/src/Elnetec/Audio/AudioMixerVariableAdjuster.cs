@@ -33,6 +33,8 @@ namespace Elnetec.Audio
                 }
                 else
                 {
+                    // The entry keeps its place, so each later value stays paired with its name.
+                    OriginalValues.Add(value);
                     LogError("Exposed variable", VariablesToAdjust[i], "does not exist");
                 }
             }

@@ -24,6 +24,7 @@ namespace Elnetec.Audio
         }
 
         PlaySoundResult currentPlaySoundResult;
+        SoundGroupVariation trackedVariation;
         [Header("Volume and Pitch")]
         public bool UseCurves;
         public float DefaultVolume = 1f;
@@ -149,7 +150,13 @@ namespace Elnetec.Audio
                 randomVolume = variation.useRandomVolume ? Random.Range(variation.randomVolumeMin, variation.randomVolumeMax) : 0f;
                 randomPitch = variation.useRandomPitch ? Random.Range(variation.randomPitchMin, variation.randomPitchMax) : 0f;
                 IsPlaying = true;
-                // The handler removes itself in StoppedPlayingCallback.
+                // The handler removes itself in StoppedPlayingCallback. A variation tracked by an
+                // earlier play is let go, so only the newest play's finish is heard.
+                if (trackedVariation != null)
+                {
+                    trackedVariation.SoundFinished -= StoppedPlayingCallback;
+                }
+                trackedVariation = variation;
                 variation.SoundFinished += StoppedPlayingCallback;
             }
         }
@@ -164,9 +171,10 @@ namespace Elnetec.Audio
         void StoppedPlayingCallback()
         {
             IsPlaying = false;
-            if (currentPlaySoundResult != null && currentPlaySoundResult.ActingVariation != null)
+            if (trackedVariation != null)
             {
-                currentPlaySoundResult.ActingVariation.SoundFinished -= StoppedPlayingCallback;
+                trackedVariation.SoundFinished -= StoppedPlayingCallback;
+                trackedVariation = null;
                 currentPlaySoundResult = null;
             }
         }

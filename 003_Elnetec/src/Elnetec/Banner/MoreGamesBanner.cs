@@ -130,6 +130,10 @@ namespace Elnetec.Banner
 			}
 
 			this.wasShown = true;
+			if (OnMovingIn != null)
+			{
+				OnMovingIn.Invoke();
+			}
 			yield return this.StartCoroutine(this.rectTransform.AnimateAnchoredPosition(this.onscreenPosition, this.MovingIn));
 		}
 

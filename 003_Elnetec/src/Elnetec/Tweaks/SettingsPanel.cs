@@ -175,8 +175,8 @@ namespace Elnetec.Tweaks
             if (text1.preferredWidth > width)
                 --text1.fontSize;
 
-            for(int i = 20; text1.preferredWidth > width || i == 3; --i)
-                text1.text = text1.text.Substring(0, i) + "…" + memberInfo.Name;
+            for(int i = Math.Min(20, memberInfo.Name.Length); text1.preferredWidth > width && i >= 3; --i)
+                text1.text = memberInfo.Name.Substring(0, i) + "…";
 
             text1.color = attribute.Color.ToColor();
         }

@@ -27,6 +27,7 @@ namespace Elnetec.Utilities
 
         private float slidingStrength;
         private float slidingVelocity;
+        private Coroutine fadeOut;
 
         private void OnCollisionEnter2D(Collision2D collision)
         {
@@ -54,6 +55,8 @@ namespace Elnetec.Utilities
 
         private void OnCollisionStay2D(Collision2D coll)
         {
+            // Contact goes on, so a fade from an earlier exit stops without raising OnSlideEnd.
+            StopCoroutine(fadeOut);
             if (OnSlideStay != null)
             {
                 var strength = SlidingStrength(coll);
@@ -68,8 +71,12 @@ namespace Elnetec.Utilities
             slideStarted = -1;
             // StartCoroutine fails on an inactive object, so no fade runs and OnSlideEnd is not
             // raised when the object is disabled during contact.
+            // A fade already running is replaced, so only one fade raises OnSlideEnd.
             if (gameObject.activeInHierarchy)
-                StartCoroutine(FadeOut());
+            {
+                StopCoroutine(fadeOut);
+                fadeOut = StartCoroutine(FadeOut());
+            }
         }
 
         private IEnumerator FadeOut()

@@ -153,7 +153,7 @@ namespace Elnetec.Utilities
 		public Coroutine CallAtEndOfFrame (Action action)
 		{
 			// This waits for one end of frame before running the action.
-			return this.StartCoroutine (CallAfterCoroutine (0, new WaitForEndOfFrame () as YieldInstruction, action));
+			return this.StartCoroutine (CallAfterCoroutine (1, new WaitForEndOfFrame () as YieldInstruction, action));
 		}
 
 		public Coroutine CallAfter (float seconds, Action action)

@@ -138,9 +138,9 @@ namespace Elnetec.Utilities
 
             public float Average()
             {
-                // The sum is divided by Limit, not by the count. Three samples of 0.6 give 1.8 /
-                // 10 = 0.18.
-                return q.Sum() / Limit;
+                // The sum is divided by the count of samples. Three samples of 0.6 give 1.8 / 3 =
+                // 0.6; with none it is 0.
+                return q.Sum() / Mathf.Max(q.Count, 1);
             }
 
             public void Clear()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Elnetec.Utilities
@@ -13,31 +14,29 @@ namespace Elnetec.Utilities
         public TriggerWithSourceEvent2D OnTriggerStayWithSource2D = new TriggerWithSourceEvent2D();
         public TriggerWithSourceEvent2D OnTriggerExitWithSource2D = new TriggerWithSourceEvent2D();
 
-        private bool enteredThisFrame;
+        private HashSet<Collider2D> enteredThisFrame = new HashSet<Collider2D>();
         private bool stayedThisFrame;
-        private bool exitedThisFrame;
+        private HashSet<Collider2D> exitedThisFrame = new HashSet<Collider2D>();
 
         /// <summary>
         /// The flags clear once per rendered frame. Several physics steps in one frame therefore
-        /// share a single event of each kind.
+        /// share a single event of each kind for each collider.
         /// </summary>
         void Update()
         {
-            enteredThisFrame = false;
+            enteredThisFrame.Clear();
             stayedThisFrame = false;
-            exitedThisFrame = false;
+            exitedThisFrame.Clear();
         }
 
         void OnTriggerEnter2D(Collider2D collider)
         {
-            // Only the first collider to enter in a frame is reported. Others entering in the same
-            // frame are dropped.
-            if (enteredThisFrame)
+            // Each collider's enter is reported once in a frame.
+            if (!enteredThisFrame.Add(collider))
                 return;
 
             OnTriggerEnterEvent2D.Invoke(collider);
             OnTriggerEnterWithSource2D.Invoke(gameObject, collider);
-            enteredThisFrame = true;
         }
 
         void OnTriggerStay2D(Collider2D collider)
@@ -54,12 +53,11 @@ namespace Elnetec.Utilities
 
         void OnTriggerExit2D(Collider2D collider)
         {
-            if (exitedThisFrame)
+            if (!exitedThisFrame.Add(collider))
                 return;
 
             OnTriggerExitEvent2D.Invoke(collider);
             OnTriggerExitWithSource2D.Invoke(gameObject, collider);
-            exitedThisFrame = true;
         }
     }
 
