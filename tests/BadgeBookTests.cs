@@ -81,6 +81,20 @@ namespace Elnetec.Tests
         }
 
         [Fact]
+        public void AProductWithNoBadgeBookArtGetsNoCellAndTheBookStillOpens()
+        {
+            PlayerPrefs.SetInt("RewardProgress.jar_new", 1);
+            var book = StartRound(() =>
+            {
+                var configs = ProductConfig.Instance.Configs;
+                configs[System.Array.FindIndex(configs, c => c.Identifier == "bottle_new")].BadgeBookPrefab = null;
+            }).BadgeBook;
+            PointerHost.Click(Tab(book), Vector2.zero);
+            Assert.True(book.IsOpen);
+            Assert.True(ProductCell(book, "jar_new").activeInHierarchy);
+        }
+
+        [Fact]
         public void TheFullVersionShowsEveryTypeAndItsAchievedProducts()
         {
             PlayerPrefs.SetInt("RewardProgress.battery_new", 1);

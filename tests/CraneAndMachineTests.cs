@@ -168,6 +168,17 @@ namespace Elnetec.Tests
             Assert.False(feeding.CraneControlBanja.activeSelf);
             Assert.True(CameraIsAt(CameraPosition.Screen.Garbage));
             Assert.True(feeding.Crane.AllowDragging);
+
+            // Disabled mid-drag, the crane lets its joint go; with no lights, a drag still starts.
+            var joint = crane.GetComponent<FixedJoint2D>();
+            PointerHost.Down(crane.gameObject, Screen(crane.transform.position));
+            EngineHost.Run(0.1f);
+            Assert.True(joint.enabled);
+            crane.enabled = false;
+            Assert.False(joint.enabled);
+            crane.enabled = true;
+            crane.Lights = new GameObject[0];
+            Assert.True(System.Threading.Tasks.Task.Run(() => PointerHost.Down(crane.gameObject, Screen(crane.transform.position))).Wait(10000));
         }
 
         [Fact]
@@ -228,6 +239,13 @@ namespace Elnetec.Tests
             Assert.Null(factory.Playlist.CurrentClipName);
             EngineHost.Run(1f);
             Assert.False(EngineHost.RunUntil(() => character.transform.localScale.x > 1.01f, 1f));
+
+            // Pressed again before the stopped dance's last move ends: the dance goes on.
+            PointerHost.Click(button, Vector2.zero);
+            PointerHost.Click(button, Vector2.zero);
+            PointerHost.Click(button, Vector2.zero);
+            EngineHost.Run(1f);
+            Assert.True(EngineHost.RunUntil(() => character.transform.localScale.x > 1.05f, 1f));
         }
 
         [Fact]

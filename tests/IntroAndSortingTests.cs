@@ -141,6 +141,13 @@ namespace Elnetec.Tests
             var right = RoundBins().Single(b => b.Type == product.Type);
             DropAt(product, right);
             Assert.Equal(1, right.NumberOfTrashCollected);
+
+            // A drag onto a blocker that covers the world origin stops there instead of hanging.
+            var next = NextProduct();
+            var blocker = Scenes.Object<BoxCollider2D>("Blocker");
+            blocker.size = new Vector2(4f, 4f);
+            next.BlockingColliders = new Collider2D[] { blocker };
+            Assert.True(System.Threading.Tasks.Task.Run(() => Program.Drag(next, Vector2.one)).Wait(10000));
         }
 
         [Fact]

@@ -125,6 +125,20 @@ namespace Elnetec.Tests
             page.Open();
             Assert.True(EngineHost.RunUntil(() => page.WebView.IsShowing && page.WebView.CurrentHTML == Page, 5f));
             Assert.Equal(2, Requests.Length);
+
+            page.Hide();
+            Assert.False(page.WebView.IsShowing);
+            EngineHost.Run(1f);
+            Assert.Equal(page.HiddenHeight, Height(page));
+
+            // An open on the inactive panel does nothing, so it opens once active again.
+            page.Show();
+            EngineHost.Run(1f);
+            page.gameObject.SetActive(false);
+            page.Open();
+            page.gameObject.SetActive(true);
+            page.Open();
+            Assert.True(EngineHost.RunUntil(() => page.WebView.IsShowing, 5f));
         }
 
         [Fact]

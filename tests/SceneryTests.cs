@@ -83,11 +83,15 @@ namespace Elnetec.Tests
         public void AHintHeldWhileDraggingComesBackOnRelease()
         {
             PeriodicHint hint = null;
+            Rigidbody2D part = null;
             Scene(() =>
             {
                 hint = Hint("Lever");
                 hint.AutoStart = false;
                 hint.DisableWhileDragging = true;
+                hint.SetRigidbodyStatic = true;
+                hint.RigidBodiesParent = Scenes.Object("Parts");
+                part = Scenes.Object<Rigidbody2D>("Part", hint.RigidBodiesParent.transform);
             });
             Assert.True(Pulse(hint, 3f) < 1.01f);
 
@@ -97,6 +101,13 @@ namespace Elnetec.Tests
             Assert.True(Pulse(hint, 3f) < 1.01f);
             PointerHost.Up(hint.gameObject, Vector2.zero);
             Assert.True(Pulse(hint, 0.5f) > 1.4f);
+
+            // A quick press and release: the restore left pending by the press is dropped.
+            PointerHost.Down(hint.gameObject, Vector2.zero);
+            EngineHost.Step();
+            PointerHost.Up(hint.gameObject, Vector2.zero);
+            EngineHost.Run(0.3f);
+            Assert.Equal(RigidbodyType2D.Static, part.bodyType);
         }
 
         [Fact]

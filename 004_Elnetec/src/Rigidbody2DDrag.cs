@@ -134,9 +134,9 @@ public class Rigidbody2DDrag : CustomComponent, IPointerDownHandler, IDragHandle
 		
 		worldPoint.z = startingZ;
 
-		// Moves the point 0.01 units toward the world origin until it leaves every blocker. This
-		// never ends if the origin itself is blocked.
-		while (IsWorldPointBlockedByColliders(worldPoint))
+		// Moves the point 0.01 units toward the world origin until it leaves every blocker. If the
+		// origin itself is blocked, it stops there.
+		while (IsWorldPointBlockedByColliders(worldPoint) && ((Vector2)worldPoint).magnitude > 0.01F)
 		{
 			worldPoint.z = 0F;
 			float magnitude = worldPoint.magnitude;

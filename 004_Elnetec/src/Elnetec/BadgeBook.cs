@@ -91,9 +91,12 @@ namespace Elnetec {
 						show = true;
 					}
 					
-					// This throws if the config has no BadgeBookPrefab, because CreateProductCells
-					// only adds cells for configs that have one.
-					GameObject cell = productCellPerConfig[config.Identifier];
+					// A config with no BadgeBookPrefab has no cell, because CreateProductCells only
+					// adds cells for configs that have one; it is skipped.
+					GameObject cell;
+					if (!productCellPerConfig.TryGetValue(config.Identifier, out cell)) {
+						continue;
+					}
 					cell.SetActive(show);
 
 					if (show) { //Show the cell if at least one item is shown

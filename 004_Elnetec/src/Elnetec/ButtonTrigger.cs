@@ -30,6 +30,8 @@ namespace Elnetec {
 		/// </summary>
 		public void Reset() {
 			button.interactable = true;
+			// The opposite state is set first, so the starting state is always applied.
+			isOn = !StartOn;
 			if (StartOn) SetOn(false);
 			else SetOff(false);
 		}

@@ -29,6 +29,9 @@ namespace Elnetec
         private IEnumerator LightCoroutine()
         {
             // Lights turn on one at a time, each for LightPeriod seconds, cycling until stopped.
+            // With no lights there is nothing to chase.
+            if (Lights.Length == 0)
+                yield break;
             while (true)
             {
                 foreach (GameObject light in Lights)

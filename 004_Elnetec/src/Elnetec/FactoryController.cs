@@ -30,6 +30,7 @@ namespace Elnetec
         private string currentlyActiveButtonID = string.Empty;
         private MachineCharacterController machineCharacterController;
         private bool isAnimating;
+        private Coroutine slide;
         private bool orientationHasChanged = false;
         private DeviceOrientation currentOrientation;
 
@@ -84,7 +85,9 @@ namespace Elnetec
                 }
 
                 isAnimating = true;
-                StartCoroutine(rt.AnimateAnchoredPosition(targetPosition, HideAnimationCurve, () =>
+                // A show slide still running is stopped, so only one slide moves the panel.
+                StopCoroutine(slide);
+                slide = StartCoroutine(rt.AnimateAnchoredPosition(targetPosition, HideAnimationCurve, () =>
                 {
                     isAnimating = false;
 
@@ -173,7 +176,8 @@ namespace Elnetec
                 // even mid-hide.
                 rt.anchoredPosition = GetDeviceSpecificOffScreenPosition();
                 isAnimating = true;
-                StartCoroutine(rt.AnimateAnchoredPosition(targetPosition, ShowAnimationCurve, () => isAnimating = false));
+                StopCoroutine(slide);
+                slide = StartCoroutine(rt.AnimateAnchoredPosition(targetPosition, ShowAnimationCurve, () => isAnimating = false));
 
             }
 

@@ -175,6 +175,11 @@ namespace Elnetec
 		private void OnDisable()
 		{
 			ForcePointerUp();
+			// FixedUpdate no longer runs, so the joint is released here.
+			if (joint != null && !connectedAnchorTarget.HasValue)
+			{
+				joint.enabled = false;
+			}
 		}
 	}
 }

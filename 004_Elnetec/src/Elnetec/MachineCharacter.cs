@@ -93,12 +93,13 @@ namespace Elnetec
 
     public void DanceStart()
     {
+      // Set first, so a dance loop that is still finishing its move after DanceStop goes on.
+      doDance = true;
+
       if (isDancing)
       {
         return;
       }
-
-      doDance = true;
 
       if (danceRoutine != null)
       {

@@ -134,9 +134,9 @@ namespace Elnetec
     private IEnumerator UnloadCurrentMachineRoutine(Action completion)
     {
       AsyncOperation async = SceneManager.UnloadSceneAsync(currentLoadedScene);
-      while ( !async.isDone ) yield return null;
-      // This clears the name only after unloading finishes.
+      // The name is cleared as unloading starts, so a machine loaded meanwhile keeps its own.
       currentLoadedScene = string.Empty;
+      while ( !async.isDone ) yield return null;
       if ( completion != null ) completion();
     }
 

@@ -18,6 +18,7 @@ namespace Elnetec
 
     private AudioSource audioSource;
     private bool doActive;
+    private Coroutine activeRoutine;
 
     public override void StartActive(bool fromExternal = false)
     {
@@ -26,9 +27,12 @@ namespace Elnetec
         TriggerExternals();
       }
       doActive = true;
-      // Each start begins another routine, and overlapping routines stop together only once
-      // doActive is false.
-      StartCoroutine(ActiveRoutine());
+      // A routine still running is replaced, so only one drives the sprite.
+      if (activeRoutine != null)
+      {
+        StopCoroutine(activeRoutine);
+      }
+      activeRoutine = StartCoroutine(ActiveRoutine());
     }
 
     public override void StartIdle(bool fromExternal = false)

@@ -246,10 +246,8 @@ namespace Elnetec
                         OnStartedScalingDown.Invoke();
                     }
 
-                    // The spin always lasts ScaleDown.Duration, even for batteries, whose shrink
-                    // uses ScaleDownBattery. If the two durations differ, the spin and shrink end
-                    // at different times.
-                    StartCoroutine(NewProductContainer.transform.AnimateLocalRotation(spinAngle, new CurveAndDuration(SpinCurve, ScaleDown.Duration), AnimationExtensions.RotationAxis.Z));
+                    // The spin lasts as long as the shrink, which for batteries is ScaleDownBattery.
+                    StartCoroutine(NewProductContainer.transform.AnimateLocalRotation(spinAngle, new CurveAndDuration(SpinCurve, scaleDown.Duration), AnimationExtensions.RotationAxis.Z));
                     StartCoroutine(NewProductContainer.transform.AnimateLocalScale(Vector3.zero, scaleDown, () =>
                     {
                         if (OnFinishedScalingDown != null)

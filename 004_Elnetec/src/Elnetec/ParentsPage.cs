@@ -183,10 +183,12 @@ namespace Elnetec
                 return;
             }
 
-            // Hide works from Open or Closed; from Open it leaves the web view as it is.
+            // Hide works from Open or Closed; the web view is hidden so it does not stay drawn
+            // over the screen.
             if (state == State.Open || state == State.Closed)
             {
                 state = State.Animating;
+                WebView.Hide();
                 AnimateHeight(HiddenHeight, Hiding, () =>
                 {
                     state = State.Hidden;
@@ -200,8 +202,11 @@ namespace Elnetec
         [ContextMenu("Open")]
         public void Open()
         {
-            // Unlike Show and Hide, there is no active check here; on an inactive object the
-            // coroutine cannot start and the state stays Animating.
+            // As in Show and Hide, the coroutine cannot start on an inactive object, so nothing
+            // happens.
+            if (!gameObject.activeInHierarchy)
+                return;
+
             if (state == State.Animating)
             {
                 CallNextFrame(Open);
@@ -235,6 +240,9 @@ namespace Elnetec
         [ContextMenu("Close")]
         public void Close()
         {
+            if (!gameObject.activeInHierarchy)
+                return;
+
             if (state == State.Animating)
             {
                 CallNextFrame(Close);

@@ -123,6 +123,9 @@ namespace Elnetec
                 initialLocalScale = transform.localScale;
                 initialLocalPosition = transform.localPosition;
 
+                // A body type restore still pending from the last stop is dropped, so it cannot
+                // undo the static state set below.
+                StopAllCoroutines();
                 coroutine = StartCoroutine(DoHints());
 
                 foreach (GameObject go in DisableGameObjects)

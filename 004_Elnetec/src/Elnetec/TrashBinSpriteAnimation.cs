@@ -47,12 +47,16 @@ namespace Elnetec
 
         public IEnumerator PlayAnimationCoroutine(Sprite[] sprites, bool reverse = false, float fps = 30f, Action completion = null)
         {
-            // Set before the empty check, so an animation with no frames leaves Animating true and
-            // never calls completion.
             Animating = true;
             
+            // An animation with no frames ends at once, clearing Animating and calling completion.
             if (sprites.Length == 0)
             {
+                Animating = false;
+                if (completion != null)
+                {
+                    completion();
+                }
                 yield break;
             }
             
