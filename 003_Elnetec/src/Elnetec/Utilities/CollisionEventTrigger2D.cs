@@ -71,9 +71,9 @@ namespace Elnetec.Utilities
             slideStarted = -1;
             // StartCoroutine fails on an inactive object, so no fade runs and OnSlideEnd is not
             // raised when the object is disabled during contact.
-            // A fade already running is replaced, so only one fade raises OnSlideEnd.
             if (gameObject.activeInHierarchy)
             {
+                // A fade already running is replaced, so only one fade raises OnSlideEnd.
                 StopCoroutine(fadeOut);
                 fadeOut = StartCoroutine(FadeOut());
             }
