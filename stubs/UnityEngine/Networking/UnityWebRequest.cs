@@ -39,7 +39,9 @@ namespace UnityEngine.Networking
             if (sent)
                 throw new InvalidOperationException("UnityWebRequest has already been sent; its properties cannot be modified");
             sent = true;
-            Task.Run(Run);
+            // The map is read as the request is sent, not when its task runs.
+            var map = Environment.GetEnvironmentVariable("ELNETEC_HOST_MAP");
+            Task.Run(() => Run(map));
             return new UnityWebRequestAsyncOperation(this);
         }
 
@@ -49,7 +51,7 @@ namespace UnityEngine.Networking
             cancel.Cancel();
         }
 
-        private async Task Run()
+        private async Task Run(string map)
         {
             try
             {
@@ -60,7 +62,7 @@ namespace UnityEngine.Networking
                 else
                 {
                     cancel.CancelAfter(TimeSpan.FromSeconds(10));
-                    using var response = await client.GetAsync(MapHost(uri), cancel.Token);
+                    using var response = await client.GetAsync(MapHost(uri, map), cancel.Token);
                     var body = await response.Content.ReadAsByteArrayAsync(cancel.Token);
                     if (downloadHandler != null)
                         downloadHandler.bytes = body;
@@ -99,9 +101,8 @@ namespace UnityEngine.Networking
 
         // ELNETEC_HOST_MAP holds "host=http://address:port" entries separated by commas; a mapped
         // host is replaced by the address's scheme, host and port, keeping path and query.
-        private static Uri MapHost(Uri uri)
+        private static Uri MapHost(Uri uri, string map)
         {
-            var map = Environment.GetEnvironmentVariable("ELNETEC_HOST_MAP");
             foreach (var entry in (map ?? string.Empty).Split(','))
             {
                 int eq = entry.IndexOf('=');
