@@ -46,8 +46,8 @@ namespace Elnetec.Audio
             var randPos = new Vector3(Random.Range(minBounds.x, maxBounds.x), Random.Range(minBounds.y, maxBounds.y), Random.Range(minBounds.z, maxBounds.z));
             var worldRandPos = transform.TransformPoint(randPos);
             // Same fallback as the interval: an empty or inverted range uses StrengthRange.x.
-            var str = StrengthRange.x >= StrengthRange.y ? StrengthRange.x : Random.Range(StrengthRange.x, StrengthRange.y);
-            Sound.Play3DAt(str, worldRandPos);
+            var strength = StrengthRange.x >= StrengthRange.y ? StrengthRange.x : Random.Range(StrengthRange.x, StrengthRange.y);
+            Sound.Play3DAt(strength, worldRandPos);
         }
     }
 }

@@ -187,7 +187,7 @@ namespace Elnetec.Audio
                 return;
             }
 
-            var f = UpdateFades();
+            var fadeMultiplier = UpdateFades();
 
             if (UseRandom)
             {
@@ -215,7 +215,7 @@ namespace Elnetec.Audio
                 {
                     // The fade multiplier is passed as the base volume, so it replaces
                     // DefaultVolume during updates.
-                    SoundClips[i].UpdateSoundGroup(targetFactor, f);
+                    SoundClips[i].UpdateSoundGroup(targetFactor, fadeMultiplier);
                 }
             }
         }

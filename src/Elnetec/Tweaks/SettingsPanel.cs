@@ -87,7 +87,7 @@ namespace Elnetec.Tweaks
                     inputMax.text = attribute.Max.ToString("F1");
                 }
 
-                var text = slider.GetComponentInChildren<Text>();
+                var valueText = slider.GetComponentInChildren<Text>();
                 // This is added before slider.value is set below, so the label and all targets are
                 // updated when that assignment changes the slider. The slider clamps to its range,
                 // so an out-of-range value is written back as the nearest bound.
@@ -98,7 +98,7 @@ namespace Elnetec.Tweaks
                         foreach (var m in mono)
                             memberInfo.SetValue(m, value);
                         
-                        text.text = value.ToString("F1");
+                        valueText.text = value.ToString("F1");
                     }
                     else if (memberInfo.GetUnderlyingType() == typeof(int))
                     {
@@ -108,7 +108,7 @@ namespace Elnetec.Tweaks
                         foreach (var m in mono)
                             memberInfo.SetValue(m, i);
                         
-                        text.text = i.ToString();
+                        valueText.text = i.ToString();
                     }
                 });
 
@@ -142,24 +142,24 @@ namespace Elnetec.Tweaks
             // The trailing space is added only when a prefix is set.
             string prefix = attribute.Prefix == string.Empty? attribute.Prefix : attribute.Prefix + " ";
 
-            var text1 = instance.transform.Find("Label").GetComponent<Text>();
+            var label = instance.transform.Find("Label").GetComponent<Text>();
             // Static rows stand for every instance of a type, so they are named after the type.
             // Other rows are named after the GameObject. The name is prefix + group + "_" +
             // member, and a group containing '_' is cut at its first underscore when headers are
             // built.
             if (attribute.Static)
             {
-                text1.fontStyle  = FontStyle.Italic;
-                text1.text = memberInfo.Name;
-                string s = memberInfo.DeclaringType.ToString();
+                label.fontStyle  = FontStyle.Italic;
+                label.text = memberInfo.Name;
+                string declaringTypeName = memberInfo.DeclaringType.ToString();
 
                 // DeclaringType includes the namespace. For example,
                 // "Elnetec.Tweaks.TweakableRigidbody2D" becomes "TweakableRigidbody2D".
-                instance.name = prefix + s.Substring(s.LastIndexOf('.') + 1) + "_" + memberInfo.Name;
+                instance.name = prefix + declaringTypeName.Substring(declaringTypeName.LastIndexOf('.') + 1) + "_" + memberInfo.Name;
             }
             else
             {
-                text1.text = memberInfo.Name;
+                label.text = memberInfo.Name;
                 instance.name = prefix + mono[0].name + "_" + memberInfo.Name;
             }
             gos.Add(instance);
@@ -169,16 +169,16 @@ namespace Elnetec.Tweaks
                 ? 200 : 250;
 
             // Shrink the font by at most two points in total before shortening the text.
-            if (text1.preferredWidth > width)
-                --text1.fontSize;
+            if (label.preferredWidth > width)
+                --label.fontSize;
             
-            if (text1.preferredWidth > width)
-                --text1.fontSize;
+            if (label.preferredWidth > width)
+                --label.fontSize;
 
-            for(int i = Math.Min(20, memberInfo.Name.Length); text1.preferredWidth > width && i >= 3; --i)
-                text1.text = memberInfo.Name.Substring(0, i) + "…";
+            for(int i = Math.Min(20, memberInfo.Name.Length); label.preferredWidth > width && i >= 3; --i)
+                label.text = memberInfo.Name.Substring(0, i) + "…";
 
-            text1.color = attribute.Color.ToColor();
+            label.color = attribute.Color.ToColor();
         }
 
         /// <summary>
@@ -200,21 +200,21 @@ namespace Elnetec.Tweaks
         public override void FinishTweakableSetup()
         {
             //Headers
-            HashSet<string> hashset = new HashSet<string>();
+            HashSet<string> groupNames = new HashSet<string>();
             foreach(var go in gos)
             {
-                hashset.Add(go.name.Substring(0, go.name.IndexOf('_')));
+                groupNames.Add(go.name.Substring(0, go.name.IndexOf('_')));
             }
 
-            foreach(var header in hashset)
+            foreach(var header in groupNames)
             {
-                var h = Instantiate(UIPrefabHeader);
-                h.transform.SetParent(Parent, false);
+                var headerObject = Instantiate(UIPrefabHeader);
+                headerObject.transform.SetParent(Parent, false);
                 // Sorting strips "header", leaving "Group_", which is a prefix of "Group_Member"
                 // and so orders before it.
-                h.name = header + "_header";
-                h.GetComponentInChildren<Text>().text = header;
-                gos.Add(h);
+                headerObject.name = header + "_header";
+                headerObject.GetComponentInChildren<Text>().text = header;
+                gos.Add(headerObject);
             }
             
             //Sorting

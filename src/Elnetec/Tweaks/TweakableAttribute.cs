@@ -43,21 +43,21 @@ namespace Elnetec.Tweaks
         /// </summary>
         public static object GetValue<T>(this T x, object target) where T : MemberInfo
         {
-            BindingFlags c = ((x is FieldInfo) ? BindingFlags.GetField :
+            BindingFlags flags = ((x is FieldInfo) ? BindingFlags.GetField :
                                 ((x is PropertyInfo) ? BindingFlags.GetProperty : 0)) |
                             BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-            return target.GetType().InvokeMember(x.Name, c, null, target, null);
+            return target.GetType().InvokeMember(x.Name, flags, null, target, null);
         }
 
         public static void SetValue<T>(this T x, object target, object value) where T : MemberInfo
         {
-            object[] o = { value };
-            BindingFlags c = ((x is FieldInfo) ? BindingFlags.SetField :
+            object[] args = { value };
+            BindingFlags flags = ((x is FieldInfo) ? BindingFlags.SetField :
                                 ((x is PropertyInfo) ? BindingFlags.SetProperty : 0)) |
                             BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-            target.GetType().InvokeMember(x.Name, c, null, target, o);
+            target.GetType().InvokeMember(x.Name, flags, null, target, args);
         }
 
         /// <summary>

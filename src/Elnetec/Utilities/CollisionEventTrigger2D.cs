@@ -59,8 +59,7 @@ namespace Elnetec.Utilities
             StopCoroutine(fadeOut);
             if (OnSlideStay != null)
             {
-                var strength = SlidingStrength(coll);
-                OnSlideStay.Invoke(strength);
+                OnSlideStay.Invoke(SlidingStrength(coll));
             }
         }
 

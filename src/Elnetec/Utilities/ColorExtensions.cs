@@ -9,8 +9,7 @@ namespace Elnetec.Utilities
         public static string ColorToHex(this Color32 color)
         {
             // Only RGB is written, with alpha dropped. Red 255, green 128, blue 0 gives "FF8000".
-            string hex = color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
-            return hex;
+            return color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
         }
 
         // https://stackoverflow.com/questions/8550167/convert-hexadecimal-color-to-system-drawing-color

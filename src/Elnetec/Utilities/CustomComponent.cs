@@ -81,20 +81,20 @@ namespace Elnetec.Utilities
 				return;
 			}
 
-			var text = string.Join(" ", messages.Select(m => m == null ? "null" : m.ToString()).ToArray());
+			var message = string.Join(" ", messages.Select(m => m == null ? "null" : m.ToString()).ToArray());
 		}
 
 		public void LogWarning(params object[] messages)
 		{
-			var text = string.Join(" ", messages.Select(m => m == null ? "null" : m.ToString()).ToArray());
+			var message = string.Join(" ", messages.Select(m => m == null ? "null" : m.ToString()).ToArray());
 		}
 
 		public void LogError(params object[] messages)
 		{
-			var text = string.Join(" ", messages.Select(m => m == null ? "null" : m.ToString()).ToArray());
+			var message = string.Join(" ", messages.Select(m => m == null ? "null" : m.ToString()).ToArray());
 			// This resolves to the LogError(object, GameObject) overload with the joined text, so
 			// it does not recurse.
-			this.LogError(text);
+			this.LogError(message);
 		}
 
 		[System.Diagnostics.Conditional("UNITY_ASSERTIONS")]
@@ -153,7 +153,7 @@ namespace Elnetec.Utilities
 		public Coroutine CallAtEndOfFrame (Action action)
 		{
 			// This waits for one end of frame before running the action.
-			return this.StartCoroutine (CallAfterCoroutine (1, new WaitForEndOfFrame () as YieldInstruction, action));
+			return this.StartCoroutine (CallAfterCoroutine (1, new WaitForEndOfFrame (), action));
 		}
 
 		public Coroutine CallAfter (float seconds, Action action)
@@ -169,7 +169,7 @@ namespace Elnetec.Utilities
 		{
 			if (this == null || !this.gameObject.activeInHierarchy)
 				return null;
-			return this.StartCoroutine (CallAfterCoroutine (fixedUpdateCount, new WaitForFixedUpdate () as YieldInstruction, action));
+			return this.StartCoroutine (CallAfterCoroutine (fixedUpdateCount, new WaitForFixedUpdate (), action));
 		}
 
 		public Coroutine CallNextFrame (Action action)

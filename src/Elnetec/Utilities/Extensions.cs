@@ -20,8 +20,8 @@ namespace Elnetec.Utilities
             if (count < 0 || count > array.Count) yield break;
 
             var res = new T[count];
-            foreach (var _ in FillInCombinations(array, res, 0, 0))
-                yield return _;
+            foreach (var combination in FillInCombinations(array, res, 0, 0))
+                yield return combination;
         }
 
         static IEnumerable<IList<T>> FillInCombinations<T>(IList<T> array, T[] res, 
@@ -41,8 +41,8 @@ namespace Elnetec.Utilities
                 for (int i = startIndex; i < (array.Count - count + 1); ++i)
                 {
                     res[fillIndex] = array[i];
-                    foreach (var _ in FillInCombinations(array, res, fillIndex + 1, i + 1))
-                        yield return _;
+                    foreach (var combination in FillInCombinations(array, res, fillIndex + 1, i + 1))
+                        yield return combination;
                 }
             }
         }

@@ -64,9 +64,9 @@ namespace Elnetec.Utilities
         {
             // The clone is placed under the same parent at the same local position and keeps the
             // original's name.
-            var obj = go.InstantiateAtLocalPosition<Transform>(go.transform.parent, go.transform.localPosition);
-            obj.transform.localPosition = go.transform.localPosition;
-            return obj.GetComponent<T>();
+            var clone = go.InstantiateAtLocalPosition<Transform>(go.transform.parent, go.transform.localPosition);
+            clone.transform.localPosition = go.transform.localPosition;
+            return clone.GetComponent<T>();
         }
     }
 }

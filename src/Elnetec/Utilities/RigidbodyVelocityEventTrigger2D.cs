@@ -105,8 +105,7 @@ namespace Elnetec.Utilities
                     // leaves the distance limit.
                     OnOutOfRange.Invoke();
                     // The average covers the last ten strengths recorded during this movement.
-                    var avg = strMemory.Average();
-                    OnStationary.Invoke(avg);
+                    OnStationary.Invoke(strMemory.Average());
                 }
                 else if (stationary > 0)
                 {
@@ -129,9 +128,9 @@ namespace Elnetec.Utilities
 
             private Queue<float> q = new Queue<float>();
 
-            public void Enqueue(float obj)
+            public void Enqueue(float value)
             {
-                q.Enqueue(obj);
+                q.Enqueue(value);
                 while (q.Count > Limit)
                     q.Dequeue();
             }

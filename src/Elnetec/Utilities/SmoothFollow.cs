@@ -93,10 +93,10 @@ namespace Elnetec.Utilities
             }
 
             // Disabled axes target the current position, so they stay where they are.
-            var smoothie = new Vector3(X ? target.x : transform.position.x, Y ? target.y : transform.position.y, Z ? target.z : transform.position.z);
+            var destination = new Vector3(X ? target.x : transform.position.x, Y ? target.y : transform.position.y, Z ? target.z : transform.position.z);
             // Velocity persists between calls; SmoothDamp uses Time.deltaTime, which equals the
             // fixed step inside FixedUpdate.
-            transform.position = Vector3.SmoothDamp(transform.position, smoothie, ref velocity, SmoothTime);
+            transform.position = Vector3.SmoothDamp(transform.position, destination, ref velocity, SmoothTime);
         }
 
         void Update()

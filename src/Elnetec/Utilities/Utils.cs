@@ -34,8 +34,7 @@ namespace Elnetec.Utilities
                 // The loop runs until elapsed time passes the duration. The last sample inside it
                 // may therefore be below 1, and the exact end value is applied afterwards.
                 while (timer <= duration) {
-                    var t = evaluate(timer / duration);
-                    update(t);
+                    update(evaluate(timer / duration));
 
                     yield return wait;
                     timer = Time.time - startTime;
@@ -43,8 +42,7 @@ namespace Elnetec.Utilities
             }
             // The end value is always applied, even with zero or negative duration, so an instant
             // animation still calls update once.
-            var final = evaluate(1f);
-            update(final);
+            update(evaluate(1f));
             if (completion != null)
                 completion.Invoke();
         }
@@ -151,7 +149,7 @@ namespace Elnetec.Utilities
         {
             // This copies only the references, so the elements themselves are shared with the
             // source.
-            T[] newArray = (T[]) array.Select<T, T>(x => x).ToArray();
+            T[] newArray = array.Select<T, T>(x => x).ToArray();
             newArray.Shuffle();
             return newArray;
         }
@@ -208,16 +206,16 @@ namespace Elnetec.Utilities
         /// </summary>
         public static GameObject[] RandomChildrenWithMinDistance(this GameObject parent, int numberOfChildren, float minDistance = 1f, bool useAnchoredPosition = true)
         {
-            GameObject[] array = parent.GetChildren().ToArray();
-            Shuffle(array);
+            GameObject[] children = parent.GetChildren().ToArray();
+            Shuffle(children);
             // With no distance constraint, the first N of the shuffled children are returned.
-            if (minDistance <= 0) return array.Take(numberOfChildren).ToArray();
+            if (minDistance <= 0) return children.Take(numberOfChildren).ToArray();
 
             float minSqrDistance = minDistance * minDistance;
 
             // Combinations come from the shuffled order, so the first valid set found is random.
             // The search can grow combinatorially with the child count.
-            foreach (IList<GameObject> testSet in array.GetCombinations(numberOfChildren))
+            foreach (IList<GameObject> testSet in children.GetCombinations(numberOfChildren))
             {
                 bool isOkSet = true;
                 for (int i = 0; i < testSet.Count - 1; i++)
@@ -268,7 +266,7 @@ namespace Elnetec.Utilities
         public static double UnixTimeNowDouble()
         {
             var timeSpan = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
-            return (double)timeSpan.TotalSeconds;
+            return timeSpan.TotalSeconds;
         }
 
         public static void DrawGizmoRect(Transform transform, Rect rect)
