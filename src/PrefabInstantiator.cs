@@ -10,7 +10,7 @@ public class PrefabInstantiator : MonoBehaviour
 	/// </summary>
 	public void InstantiatePrefab(GameObject prefab)
 	{
-		var instance = Instantiate(prefab, transform) as GameObject;
+		var instance = Instantiate(prefab, transform);
 
 		instance.transform.localPosition = Vector3.zero;
 		

@@ -105,7 +105,7 @@ public class Rigidbody2DDrag : CustomComponent, IPointerDownHandler, IDragHandle
 	{
 		foreach (Collider2D blocker in BlockingColliders)
 		{
-			if (blocker.OverlapPoint((Vector2)worldPoint))
+			if (blocker.OverlapPoint(worldPoint))
 			{
 				return true;
 			}
@@ -147,7 +147,7 @@ public class Rigidbody2DDrag : CustomComponent, IPointerDownHandler, IDragHandle
 		
 		// The offset is added after the blocker check, so the final position can still overlap a
 		// blocker.
-		targetWorldPosition = (Vector3)worldPoint + (Vector3)Offset;
+		targetWorldPosition = worldPoint + (Vector3)Offset;
 	}
 	
 	public void OnPointerUp (PointerEventData eventData)

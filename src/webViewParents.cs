@@ -206,11 +206,11 @@ public class webViewParents : MonoBehaviour
         endTime = Time.time + durationSlide;
         while (Time.time < endTime)
         {
-            var deltaTime = endTime - Time.time;
+            var timeLeft = endTime - Time.time;
             // Lerp clamps t to 0..1 and t is the seconds left: with durationSlide 0.75 the tab
             // starts a quarter of the way in; any duration over 1 holds still until under a second
             // remains.
-            transform.position = Vector3.Lerp(targetPosition, startPosition, deltaTime);
+            transform.position = Vector3.Lerp(targetPosition, startPosition, timeLeft);
             yield return 0;
         }
         transform.position = targetPosition;
@@ -221,8 +221,8 @@ public class webViewParents : MonoBehaviour
             endTime = Time.time + durationCloseSlide;
             while (Time.time < endTime)
             {
-                var deltaTime = endTime - Time.time;
-                closeButton.transform.position = Vector3.Lerp(targetPositionClose, startPositionClose, deltaTime);
+                var timeLeft = endTime - Time.time;
+                closeButton.transform.position = Vector3.Lerp(targetPositionClose, startPositionClose, timeLeft);
                 yield return 0;
             }
             closeButton.transform.position = targetPositionClose;
@@ -258,8 +258,8 @@ public class webViewParents : MonoBehaviour
               endTime = Time.time + durationCloseSlide;
               while (Time.time < endTime)
               {
-                  var deltaTime = endTime - Time.time;
-                  closeButton.transform.position = Vector3.Lerp(startPositionClose, targetPositionClose, deltaTime);
+                  var timeLeft = endTime - Time.time;
+                  closeButton.transform.position = Vector3.Lerp(startPositionClose, targetPositionClose, timeLeft);
                   yield return 0;
               }
               closeButton.transform.position = startPositionClose;
@@ -269,8 +269,8 @@ public class webViewParents : MonoBehaviour
         endTime = Time.time + durationSlide;
         while (Time.time < endTime)
         {
-            var deltaTime = endTime - Time.time;
-            transform.position = Vector3.Lerp(startPosition, currentPosition, deltaTime);
+            var timeLeft = endTime - Time.time;
+            transform.position = Vector3.Lerp(startPosition, currentPosition, timeLeft);
             yield return 0;
         }
 

@@ -54,8 +54,7 @@ namespace Elnetec {
 
         void LevelWasLoaded(Scene scene, LoadSceneMode m) {
 			if (System.Array.IndexOf(SceneAutoLogDiscard, SceneManager.GetActiveScene().name) == -1) { //Not a discarded scene
-				Scene scen = SceneManager.GetActiveScene();
-				TrackScreen(scen.name);
+				TrackScreen(SceneManager.GetActiveScene().name);
 				Debug.Log("Tracking scene: " + SceneManager.GetActiveScene().name);
             } else {
                 Debug.Log("NOT tracking scene: " + SceneManager.GetActiveScene().name);
@@ -84,7 +83,7 @@ namespace Elnetec {
 				string val = kvp.Value.ToString();
 				int attemptInt = 0;
 				if (int.TryParse(val, out attemptInt)) {
-					objects.Add(new Parameter(kvp.Key, (long)attemptInt));
+					objects.Add(new Parameter(kvp.Key, attemptInt));
 				} else {
 					objects.Add(new Parameter(kvp.Key, val));
 				}

@@ -61,8 +61,7 @@ namespace Elnetec {
 			Action<float> set = (t) => {
 				// Unclamped, so curve overshoot is kept in Progress, while the sprite height is
 				// clamped separately.
-				float prog = Mathf.LerpUnclamped(startingProgress, targetProgress, t);
-				Progress = prog;
+				Progress = Mathf.LerpUnclamped(startingProgress, targetProgress, t);
 				AdjustMeter(false);
 			};
 			return Utils.AnimationCoroutine(set, curveAndDuration, completion);

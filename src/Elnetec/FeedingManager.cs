@@ -194,11 +194,11 @@ namespace Elnetec
         {
             // The token is taken in Awake so the loading screen waits for the first bins, which
             // are handed in from Start once the async creation is done.
-            var l = LoadingScreen.CurrentLoadingScreen;
+            var loadingScreen = LoadingScreen.CurrentLoadingScreen;
 
-            if (l)
+            if (loadingScreen)
             {
-                loadingToken = l.GetLoadingToken();
+                loadingToken = loadingScreen.GetLoadingToken();
             }
         }
 
@@ -234,16 +234,15 @@ namespace Elnetec
             }
 
 
-            var combination = debugForcedCombination;
-            StartCoroutine(StartNewTrashBinCombinationAndCreateNewTrash(null, combination, null, doAsync: true, completion: () =>
+            StartCoroutine(StartNewTrashBinCombinationAndCreateNewTrash(null, debugForcedCombination, null, doAsync: true, completion: () =>
             {
                 if (loadingToken != null)
                 {
-                    var l = LoadingScreen.CurrentLoadingScreen;
+                    var loadingScreen = LoadingScreen.CurrentLoadingScreen;
 
-                    if (l)
+                    if (loadingScreen)
                     {
-                        l.HandInLoadingToken(loadingToken);
+                        loadingScreen.HandInLoadingToken(loadingToken);
                     }
                 }
             }));

@@ -105,11 +105,11 @@ namespace Elnetec
 
 		private void SetConnectedAnchorTarget(Vector3 screenPoint)
 		{
-			Vector3 vector = MainCamera.ScreenToViewportPoint(screenPoint);
+			Vector3 viewportPoint = MainCamera.ScreenToViewportPoint(screenPoint);
 			// Clamped in viewport space, 0 to 1 on each axis, so a finger outside the limits
 			// cannot pull the body off screen.
-			vector = new Vector2(Mathf.Clamp(vector.x, MinViewportX, MaxViewportX), Mathf.Clamp(vector.y, MinViewportY, MaxViewportY));
-			connectedAnchorTarget = (Vector2)MainCamera.ViewportToWorldPoint(vector);
+			viewportPoint = new Vector2(Mathf.Clamp(viewportPoint.x, MinViewportX, MaxViewportX), Mathf.Clamp(viewportPoint.y, MinViewportY, MaxViewportY));
+			connectedAnchorTarget = MainCamera.ViewportToWorldPoint(viewportPoint);
 		}
 
 		public void OnPointerDown(PointerEventData eventData)

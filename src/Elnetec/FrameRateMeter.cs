@@ -24,23 +24,23 @@ namespace Elnetec
 			deltaTimes.Add(Time.deltaTime);
 			if (deltaTimes.Count == 30)
 			{
-				float num = 0f;
+				float averageDeltaTime = 0f;
 				foreach (float deltaTime in deltaTimes)
 				{
-					num += deltaTime;
+					averageDeltaTime += deltaTime;
 				}
-				num /= (float)deltaTimes.Count;
+				averageDeltaTime /= deltaTimes.Count;
 				// Average of the batch, so one slow frame moves the rate only a little: 29 frames
 				// of 0.016 s plus one of 0.05 s average about 0.0171 s, shown as 58 fps.
-				int num2 = Mathf.RoundToInt(1f / num);
-				List<string> list = new List<string>();
-				list.Add(num2 + " fps");
-				list.Add("---");
-				foreach (float deltaTime2 in deltaTimes)
+				int framesPerSecond = Mathf.RoundToInt(1f / averageDeltaTime);
+				List<string> lines = new List<string>();
+				lines.Add(framesPerSecond + " fps");
+				lines.Add("---");
+				foreach (float deltaTime in deltaTimes)
 				{
-					list.Add(Mathf.RoundToInt(deltaTime2 * 1000f) + " ms");
+					lines.Add(Mathf.RoundToInt(deltaTime * 1000f) + " ms");
 				}
-				Text.text = string.Join("\n", list.ToArray());
+				Text.text = string.Join("\n", lines.ToArray());
 				deltaTimes.Clear();
 			}
 		}

@@ -130,7 +130,7 @@ namespace Elnetec
 				PopinBanja popinBanja = Object.Instantiate(IntroBanja);
 				popinBanja.transform.SetParent(IntroBanjaContainer.transform, false);
 				popinBanja.transform.localPosition = IntroBanjaStartPosition;
-				if ((bool)IntroBanjaPopinTarget)
+				if (IntroBanjaPopinTarget)
 				{
 					popinBanja.TargetOffsetOverride = IntroBanjaPopinTarget;
 				}

@@ -146,13 +146,13 @@ public class LoadingScreen : MonoBehaviour
     /// </summary>
     public object GetLoadingToken()
     {
-        var t = Guid.NewGuid().ToString();
-        tokensHandedOut.Add(t);
+        var token = Guid.NewGuid().ToString();
+        tokensHandedOut.Add(token);
 
         if (DebugLoadingScreen)
-            Debug.Log(string.Format("LoadingScreen token handed out: {0}\nCurrently amount of handed out tokens: {1}", t, tokensHandedOut.Count));
+            Debug.Log(string.Format("LoadingScreen token handed out: {0}\nCurrently amount of handed out tokens: {1}", token, tokensHandedOut.Count));
 
-        return t;
+        return token;
     }
 
 

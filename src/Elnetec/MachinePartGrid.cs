@@ -63,10 +63,10 @@ namespace Elnetec
       audioSource.volume = SoundVolume;
       audioSource.clip = SoundClip;
       audioSource.loop = true;
-      float WholeNoteMillseconds = 60f / TargetBPM * 4f;
+      float wholeNoteSeconds = 60f / TargetBPM * 4f;
       // One whole note is 60/BPM*4. At 115 BPM that is ≈2.09 s, spread evenly over the objects. An
       // empty list divides by zero.
-      activeSoundLength = WholeNoteMillseconds / GridObjectsOn.Count;
+      activeSoundLength = wholeNoteSeconds / GridObjectsOn.Count;
     }
 
     private IEnumerator ActiveRoutine()

@@ -293,11 +293,10 @@ namespace Elnetec
                 StartCoroutine(PeriodicHappyCoroutine());
             }
 
-            // Applies the mask setting to every sprite in the bin, not only shadows, despite the
-            // loop variable name.
-            foreach (var shadow in GetComponentsInChildren<SpriteRenderer>())
+            // Applies the mask setting to every sprite in the bin, not only shadows.
+            foreach (var spriteRenderer in GetComponentsInChildren<SpriteRenderer>())
             {
-                shadow.maskInteraction = MaskInteraction;
+                spriteRenderer.maskInteraction = MaskInteraction;
             }
             
             flowerSpotsByType = new Dictionary<FlowerSpot.Type, List<FlowerSpot>>();
@@ -404,7 +403,7 @@ namespace Elnetec
 
         /// <summary>
         /// Picks the next spot in Small, Medium, Big order, wrapping after all are filled. Example:
-        /// 3 small and 2 medium spots with 4 flowers so far gives index 4, index2 5, which is above
+        /// 3 small and 2 medium spots with 4 flowers so far gives index 4, oneBasedIndex 5, which is above
         /// 3 but not above 5, so it is Medium. Returns the global spot index.
         /// </summary>
         public int RewardNewFlower(GameObject particleSystemPrefab = null)
@@ -416,16 +415,16 @@ namespace Elnetec
             var nextIndex = RewardProgress.Instance.GetNumberOfFlowers(Type);
             var index = (nextIndex % numberOfFlowers);
 
-            var index2 = index + 1;
+            var oneBasedIndex = index + 1;
 
             var flowerType = FlowerSpot.Type.Small;
             
-            if (index2 > smallSpots)
+            if (oneBasedIndex > smallSpots)
             {
                 flowerType = FlowerSpot.Type.Medium;
             }
 
-            if (index2 > smallSpots + mediumSpots)
+            if (oneBasedIndex > smallSpots + mediumSpots)
             {
                 flowerType = FlowerSpot.Type.Big;
             }
@@ -599,12 +598,12 @@ namespace Elnetec
                 reverse = true;
             }
 
-            var sprite = animation;
+            var animationForSprites = animation;
             foreach (var replacement in AnimationReplacements)
             {
                 if (replacement.InsteadOf == animation)
                 {
-                    sprite = replacement.Play;
+                    animationForSprites = replacement.Play;
                     break;
                 }
             }
@@ -613,7 +612,7 @@ namespace Elnetec
             {
                 // Every sprite animation clears eating when it completes, so the first to finish
                 // ends it. A sprite with no frames for this animation never calls back.
-                spriteAnimation.PlayAnimation(sprite, reverse, fps: 30f, completion: () =>
+                spriteAnimation.PlayAnimation(animationForSprites, reverse, fps: 30f, completion: () =>
                 {
                     eating = false;
                 });
